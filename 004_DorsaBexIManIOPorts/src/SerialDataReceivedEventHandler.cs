@@ -1,0 +1,9 @@
+#region Usings
+
+
+#endregion
+
+namespace DorsaBex.IMan.IO.Ports
+{
+    public delegate void SerialDataReceivedEventHandler( object sender, SerialDataReceivedEventArgs e );
+}

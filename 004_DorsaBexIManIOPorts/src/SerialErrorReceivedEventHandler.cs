@@ -1,0 +1,9 @@
+#region Usings
+
+
+#endregion
+
+namespace DorsaBex.IMan.IO.Ports
+{
+    public delegate void SerialErrorReceivedEventHandler( object sender, SerialErrorReceivedEventArgs e );
+}
