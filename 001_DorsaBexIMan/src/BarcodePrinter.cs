@@ -3,10 +3,9 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using ConfigurationManager;
 
 using DorsaBex.IMan.IO;
-using DorsaBex.IMan.CEAPI;
+using static DorsaBex.IMan.CEAPI;
 using DorsaBex.IMan.IO.Ports;
 
 namespace DorsaBex.IMan
@@ -168,7 +167,7 @@ namespace DorsaBex.IMan
 			confiuration.Set("barcode_caption_location", (string)CaptionComboBox.SelectedItem);
 		}
 
-		private static ConfigurationManager.ConfigurationManager confiuration = new ConfigurationManager.ConfigurationManager("BarcodePrinter");
+		private static ConfigurationManager confiuration = new ConfigurationManager("BarcodePrinter");
 		private SerialPrinter printer = new SerialPrinter();
 
 		private void PrintBarcodeButton_Click(object sender, EventArgs e)

@@ -44,7 +44,7 @@ namespace DorsaBex.IMan.CSV
 				result.Append((char) value);
 			} while (value != -1);
 
-			if (result.ToString().Length == 0 || value == -1) {
+			if (value == -1) {
 				return null;
 			}
 

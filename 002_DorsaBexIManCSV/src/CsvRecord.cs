@@ -6,7 +6,7 @@ namespace DorsaBex.IMan.CSV
 {
     public class CsvRecord : List<object>
 	{
-		public CsvRecord(object[] _elements) {
+		public CsvRecord(params object[] _elements) {
 			foreach (object e in _elements) {
 				Add(e);
 			}

@@ -229,8 +229,8 @@ namespace DorsaBex.IMan.IO.Ports
             PortName            = "COM1:";
             BaudRate            = 115200;
             DataBits            = 8;
-            Parity              = CEAPI.Parity.NoParity;
-            StopBits            = CEAPI.StopBits.OneStopBit;
+            Parity              = CEAPI.Parity.None;
+            StopBits            = CEAPI.StopBits.One;
             DiscardNull         = false;
             DtrEnable           = false;
             Handshake           = Handshake.None;

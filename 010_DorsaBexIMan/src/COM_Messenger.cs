@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using DorsaBex.IMan;
 
-using IN = CEAPI;
+using IN = DorsaBex.IMan.CEAPI;
 using WM = Microsoft.WindowsCE.Forms;
 using DorsaBex.Windows.Forms;
 using DorsaBex.IMan.IO.Ports;

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using CEAPI;
+using static DorsaBex.IMan.CEAPI;
+using ScreenOrientation = DorsaBex.IMan.CEAPI.ScreenOrientation;
 
 namespace DorsaBex.IMan
 {

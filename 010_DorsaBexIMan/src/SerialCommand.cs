@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using System.Reflection;
-using Dorsabex.IMan.IO.Ports;
+using DorsaBex.IMan.IO.Ports;
 
 namespace DorsaBex.IMan
 {

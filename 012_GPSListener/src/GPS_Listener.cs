@@ -4,7 +4,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using DorsaBex.IMan.IO.Ports;
 using DorsaBex.IMan.NMEA;
-using DorsaBex.IMan.CEAPI;
+using static DorsaBex.IMan.CEAPI;
+using ScreenOrientation = DorsaBex.IMan.CEAPI.ScreenOrientation;
 
 namespace GPSListener
 {

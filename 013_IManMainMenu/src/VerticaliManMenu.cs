@@ -5,7 +5,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 
-using DorsaBex.IMan.CEAPI;
+using static DorsaBex.IMan.CEAPI;
+using ScreenOrientation = DorsaBex.IMan.CEAPI.ScreenOrientation;
 
 namespace IMan_MainMenu
 {

@@ -16,7 +16,8 @@ namespace DorsaBex.IMan
 
 	using DorsaBex.IMan.NMEA;
 
-	using CEAPI;
+	using static DorsaBex.IMan.CEAPI;
+	using ScreenOrientation = DorsaBex.IMan.CEAPI.ScreenOrientation;
 
 	public class ReadAndStore : System.Windows.Forms.Form
 	{
