@@ -331,10 +331,10 @@ namespace DorsaBex.IMan
         /// <returns>Command loading operation's success status</returns>
         public static bool LoadPredefinedCommands()
         {
-            // CodeBase gives the location of the executing assembly, so the file lives next to the
+            // Location gives the path of the executing assembly, so the file lives next to the
             // program.
             string directory = Path.GetDirectoryName(
-                Assembly.GetExecutingAssembly().GetName().CodeBase);
+                Assembly.GetExecutingAssembly().Location);
             PredefinedCommands = ReadFromCSVFile(Path.Combine(directory, "commands.csv"));
             return PredefinedCommands != null;
         }
@@ -346,7 +346,7 @@ namespace DorsaBex.IMan
         public static bool SavePredefinedCommands()
         {
             string directory = Path.GetDirectoryName(
-                Assembly.GetExecutingAssembly().GetName().CodeBase);
+                Assembly.GetExecutingAssembly().Location);
             return WriteToCSVFile(Path.Combine(directory, "commands.csv"), PredefinedCommands);
         }
 

@@ -14,10 +14,10 @@ namespace IMan_MainMenu
     {
 
         /// <summary>
-        /// CodeBase on this platform is a plain file path. GetDirectoryName drops the trailing
+        /// Location is the program's file path. GetDirectoryName drops the trailing
         /// separator, so every launch path below adds its own "\\".
         /// </summary>
-        private string application_directory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+        private string application_directory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
 
         /// <summary>
@@ -50,10 +50,10 @@ namespace IMan_MainMenu
         //------------------------------------------------
         private void LoadIcons()
         {
-            string ApplicationDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string ApplicationDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             // If the directory is empty, the images are loaded by bare file name and the Resources
             // folder is skipped. A missing image file throws out of the constructor.
-            if (ApplicationDirectory.Length > 0) ApplicationDirectory += "\\Resources\\";
+            if (ApplicationDirectory.Length > 0) ApplicationDirectory = Path.Combine(ApplicationDirectory, "Resources") + Path.DirectorySeparatorChar;
 
             // Each button gets a pair of images: the plain file goes to BackgroundImage and the
             // "_nohl" file goes to ForegroundImage.

@@ -43,7 +43,7 @@ namespace DorsaBex.IMan
 		string last_directory = configuration.Get(
 			"last_directory", 
 			Path.GetDirectoryName(
-			Assembly.GetExecutingAssembly().GetName().CodeBase));
+			Assembly.GetExecutingAssembly().Location));
 		#endregion // Public fields
 
 		#region Private fields
