@@ -1,0 +1,223 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DorsaBex.IMan.Tests
+{
+    /// <summary>
+    /// A pseudo-terminal standing for a serial device: the port under test opens the slave
+    /// (its path is put in the COMn variable), the test reads and writes the master.
+    /// </summary>
+    public sealed class Pty : IDisposable
+    {
+        [DllImport("libc", SetLastError = true)] static extern int posix_openpt(int flags);
+        [DllImport("libc")] static extern int grantpt(int fd);
+        [DllImport("libc")] static extern int unlockpt(int fd);
+        [DllImport("libc")] static extern IntPtr ptsname(int fd);
+        [DllImport("libc")] static extern int close(int fd);
+        [DllImport("libc", SetLastError = true)] static extern IntPtr read(int fd, byte[] buffer, IntPtr count);
+        [DllImport("libc", SetLastError = true)] static extern IntPtr write(int fd, byte[] buffer, IntPtr count);
+        [DllImport("libc")] static extern int poll(ref PollFd fds, uint count, int timeout);
+
+        [StructLayout(LayoutKind.Sequential)]
+        struct PollFd { public int fd; public short events; public short revents; }
+
+        readonly int master;
+        public readonly string Path;
+
+        public Pty()
+        {
+            master = posix_openpt(2 | 0x100); // O_RDWR | O_NOCTTY
+            grantpt(master);
+            unlockpt(master);
+            Path = Marshal.PtrToStringAnsi(ptsname(master));
+        }
+
+        /// <summary>Points the variable COMn at this device.</summary>
+        public Pty As(string variable)
+        {
+            Environment.SetEnvironmentVariable(variable, Path);
+            return this;
+        }
+
+        public void Write(string text)
+        {
+            byte[] bytes = Encoding.ASCII.GetBytes(text);
+            write(master, bytes, (IntPtr)bytes.Length);
+        }
+
+        /// <summary>Everything that arrives until nothing more comes for quietMs.</summary>
+        public byte[] Read(int quietMs = 300)
+        {
+            List<byte> result = new List<byte>();
+            byte[] buffer = new byte[4096];
+            PollFd p = new PollFd { fd = master, events = 1 };
+            while (poll(ref p, 1, quietMs) > 0 && (p.revents & 1) != 0)
+            {
+                int n = (int)read(master, buffer, (IntPtr)buffer.Length);
+                if (n <= 0) break;
+                result.AddRange(buffer.Take(n));
+            }
+            return result.ToArray();
+        }
+
+        public string ReadText(int quietMs = 300)
+        {
+            return Encoding.ASCII.GetString(Read(quietMs));
+        }
+
+        public void Dispose()
+        {
+            close(master);
+        }
+    }
+
+    /// <summary>
+    /// Answers the modal windows that open on this thread while it lives: message boxes get
+    /// Answer and their texts are kept in Messages; any other modal form goes to Dialog.
+    /// </summary>
+    public sealed class Modal : IDisposable
+    {
+        public readonly List<string> Messages = new List<string>();
+        public DialogResult Answer = DialogResult.OK;
+        public Action<Form> Dialog;
+        readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+        readonly HashSet<Form> answered = new HashSet<Form>();
+
+        public Modal()
+        {
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (!form.Modal || !form.Visible || answered.Contains(form))
+                        continue;
+                    if (form.GetType().FullName == "System.Windows.Forms.MessageBox+MessageBoxForm")
+                    {
+                        answered.Add(form);
+                        Messages.Add((string)Ui.Get(form, "msgbox_text"));
+                        form.DialogResult = Answer;
+                    }
+                    else if (Dialog != null)
+                    {
+                        Dialog(form);
+                    }
+                }
+            };
+            timer.Start();
+        }
+
+        public void Dispose()
+        {
+            timer.Stop();
+            timer.Dispose();
+        }
+    }
+
+    /// <summary>Reaches a form's parts the way its own code does.</summary>
+    public static class Ui
+    {
+        const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        public static object Get(object target, string name)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo field = t.GetField(name, All);
+                if (field != null) return field.GetValue(target);
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
+        }
+
+        public static T Get<T>(object target, string name)
+        {
+            return (T)Get(target, name);
+        }
+
+        public static object Call(object target, string name, params object[] args)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                MethodInfo method = t.GetMethods(All).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length);
+                if (method != null) return method.Invoke(target, args);
+            }
+            throw new MissingMethodException(target.GetType().Name, name);
+        }
+
+        /// <summary>A key typed on a control, through its KeyPress event.</summary>
+        public static void Type(Control control, string keys)
+        {
+            foreach (char key in keys)
+                Call(control, "OnKeyPress", new KeyPressEventArgs(key));
+        }
+
+        /// <summary>Runs the message loop until the condition holds or the time is up.</summary>
+        public static bool Until(Func<bool> condition, int timeoutMs = 5000)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds > timeoutMs) return false;
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return true;
+        }
+
+        public static void Pump(int ms)
+        {
+            Until(() => false, ms);
+        }
+
+        public static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+
+    /// <summary>A real FTP server (pyftpdlib) on 127.0.0.1, with user "iman", password "secret".</summary>
+    public sealed class FtpServer : IDisposable
+    {
+        public readonly int Port = Ui.FreePort();
+        public readonly string Folder = Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ftp" + Guid.NewGuid().ToString("N"))).FullName;
+        readonly Process process;
+
+        public FtpServer()
+        {
+            process = Process.Start(new ProcessStartInfo("/usr/bin/python3",
+                "-m pyftpdlib -i 127.0.0.1 -p " + Port + " -w -u iman -P secret -d " + Folder)
+            { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
+            process.ErrorDataReceived += delegate { };
+            process.BeginErrorReadLine();
+            process.BeginOutputReadLine();
+            Assert.True(Ui.Until(() =>
+            {
+                try { using (new TcpClient("127.0.0.1", Port)) return true; }
+                catch (SocketException) { return false; }
+            }, 10000), "pyftpdlib did not start");
+        }
+
+        public void Dispose()
+        {
+            process.Kill();
+            process.WaitForExit();
+            Directory.Delete(Folder, true);
+        }
+    }
+}
