@@ -156,6 +156,31 @@ namespace DorsaBex.IMan.Tests
             throw new MissingMethodException(target.GetType().Name, name);
         }
 
+        /// <summary>
+        /// A user's click: the button's tab is brought to the front first, and a hidden or
+        /// disabled button does nothing.
+        /// </summary>
+        public static void Click(Control control)
+        {
+            for (Control parent = control.Parent; parent != null; parent = parent.Parent)
+            {
+                TabPage page = parent as TabPage;
+                if (page != null) ((TabControl)page.Parent).SelectedTab = page;
+            }
+            Application.DoEvents();
+            if (control is Button) ((Button)control).PerformClick();
+            else if (control is CheckBox) ((CheckBox)control).Checked = !((CheckBox)control).Checked;
+            else Call(control, "OnClick", EventArgs.Empty);
+        }
+
+        /// <summary>Forgets every setting the program has saved.</summary>
+        public static void ClearSettings(string application)
+        {
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"DorsaBex\" + application))
+                foreach (string name in key.GetValueNames())
+                    key.DeleteValue(name);
+        }
+
         /// <summary>A key typed on a control, through its KeyPress event.</summary>
         public static void Type(Control control, string keys)
         {
