@@ -60,7 +60,7 @@ namespace DorsaBex.Windows.Forms
 			ApplyButton.Click += new EventHandler(ApplyButton_Click);
 			Controls.Add(ApplyButton);
 
-			Port = null;
+			UpdateControl();
 			VerticalLayout = false;
 		}
 
@@ -70,7 +70,8 @@ namespace DorsaBex.Windows.Forms
 		}
 
 		/// <summary>
-		/// The port shown. With none held, the getter builds one from the fields and keeps it.
+		/// The port shown. Setting null keeps the fields as they are; with none held, the getter
+		/// builds a port from the fields and keeps it.
 		/// </summary>
 		public SerialPort Port
 		{
@@ -86,7 +87,10 @@ namespace DorsaBex.Windows.Forms
 			{
 				bool changed = (value != null && value != m_port);
 				m_port = value;
-				UpdateControl();
+				if (m_port != null)
+				{
+					UpdateControl();
+				}
 				if (changed && SettingsChanged != null)
 				{
 					SettingsChanged(this, EventArgs.Empty);

@@ -158,7 +158,10 @@ int ReadFile(int h, uint8_t *buffer, int count, int *read_count, int overlapped)
         if (got > 0 && t->ReadIntervalTimeout && t->ReadIntervalTimeout != MAXDWORD &&
             (wait < 0 || wait > (int)t->ReadIntervalTimeout))
             wait = (int)t->ReadIntervalTimeout;
-        if (poll(&p, 1, wait) <= 0)
+        int ready = poll(&p, 1, wait);
+        if (ready < 0 && errno == EINTR)
+            continue;
+        if (ready <= 0)
             break;
         r = read(h, buffer + got, count - got);
         if (r > 0) {

@@ -86,37 +86,46 @@ namespace DorsaBex.IMan.Tests
 
     /// <summary>
     /// Answers the modal windows that open on this thread while it lives: message boxes get
-    /// Answer and their texts are kept in Messages; any other modal form goes to Dialog.
+    /// Answer and their texts are kept in Messages; each time another modal form is on top, the
+    /// next of Steps is run on it, after the timer's tick has returned (so a step may open a
+    /// further dialog).
     /// </summary>
     public sealed class Modal : IDisposable
     {
         public readonly List<string> Messages = new List<string>();
         public DialogResult Answer = DialogResult.OK;
-        public Action<Form> Dialog;
-        readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+        public readonly Queue<Action<Form>> Steps = new Queue<Action<Form>>();
+        readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
         readonly HashSet<Form> answered = new HashSet<Form>();
+        bool step_pending;
 
         public Modal()
         {
             timer.Tick += delegate
             {
-                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !answered.Contains(f));
+                if (top == null || step_pending)
+                    return;
+                if (top.GetType().FullName == "System.Windows.Forms.MessageBox+MessageBoxForm")
                 {
-                    if (!form.Modal || !form.Visible || answered.Contains(form))
-                        continue;
-                    if (form.GetType().FullName == "System.Windows.Forms.MessageBox+MessageBoxForm")
-                    {
-                        answered.Add(form);
-                        Messages.Add((string)Ui.Get(form, "msgbox_text"));
-                        form.DialogResult = Answer;
-                    }
-                    else if (Dialog != null)
-                    {
-                        Dialog(form);
-                    }
+                    answered.Add(top);
+                    Messages.Add((string)Ui.Get(top, "msgbox_text"));
+                    top.DialogResult = Answer;
+                }
+                else if (Steps.Count > 0)
+                {
+                    Action<Form> step = Steps.Dequeue();
+                    step_pending = true;
+                    top.BeginInvoke(new Action(() => { step_pending = false; step(top); }));
                 }
             };
             timer.Start();
+        }
+
+        /// <summary>The next step, run on a dialog of type T.</summary>
+        public void Then<T>(Action<T> step) where T : Form
+        {
+            Steps.Enqueue(form => step(Assert.IsType<T>(form)));
         }
 
         public void Dispose()
@@ -173,12 +182,15 @@ namespace DorsaBex.IMan.Tests
             else Call(control, "OnClick", EventArgs.Empty);
         }
 
-        /// <summary>Forgets every setting the program has saved.</summary>
+        /// <summary>
+        /// Forgets every setting the program has saved. The key is left open: under Mono,
+        /// closing it would cut the program's own open key off from the stored values.
+        /// </summary>
         public static void ClearSettings(string application)
         {
-            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"DorsaBex\" + application))
-                foreach (string name in key.GetValueNames())
-                    key.DeleteValue(name);
+            Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"DorsaBex\" + application);
+            foreach (string name in key.GetValueNames())
+                key.DeleteValue(name);
         }
 
         /// <summary>A key typed on a control, through its KeyPress event.</summary>
