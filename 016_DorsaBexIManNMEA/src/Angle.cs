@@ -60,7 +60,7 @@ namespace DorsaBex.IMan.NMEA
 
         public override string ToString()
         {
-            return string.Format(CultureInfo.InvariantCulture, "{0:00}° {1:00}' {2:00.00}\" {3}",
+            return string.Format(CultureInfo.InvariantCulture, "{0:00}° {1:00}' {2:00}\" {3}",
                 Degrees, Minutes, Seconds, DirectionToString(Direction));
         }
     }

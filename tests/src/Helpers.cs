@@ -178,7 +178,6 @@ namespace DorsaBex.IMan.Tests
             }
             Application.DoEvents();
             if (control is Button) ((Button)control).PerformClick();
-            else if (control is CheckBox) ((CheckBox)control).Checked = !((CheckBox)control).Checked;
             else Call(control, "OnClick", EventArgs.Empty);
         }
 
