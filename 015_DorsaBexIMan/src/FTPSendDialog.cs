@@ -157,7 +157,6 @@ namespace DorsaBex.IMan
 		/// </summary>
 		private void EndConnection(bool error)
 		{
-			_ftp.Connected -= new FtpConnection.FtpConnectedHandler(_ftp_Connected);
 			_ftp.CommandError -= new FtpConnection.FtpCommandErrorHandler(_ftp_CommandError);
 			_ftp.Disconnect();
 			EnableView( true );

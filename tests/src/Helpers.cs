@@ -95,6 +95,7 @@ namespace DorsaBex.IMan.Tests
         public readonly List<string> Messages = new List<string>();
         public DialogResult Answer = DialogResult.OK;
         public readonly Queue<Action<Form>> Steps = new Queue<Action<Form>>();
+        public Exception Failure;
         readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
         readonly HashSet<Form> answered = new HashSet<Form>();
         bool step_pending;
@@ -116,7 +117,20 @@ namespace DorsaBex.IMan.Tests
                 {
                     Action<Form> step = Steps.Dequeue();
                     step_pending = true;
-                    top.BeginInvoke(new Action(() => { step_pending = false; step(top); }));
+                    top.BeginInvoke(new Action(() =>
+                    {
+                        step_pending = false;
+                        try
+                        {
+                            step(top);
+                        }
+                        catch (Exception e)
+                        {
+                            // Kept for Dispose; the dialog is closed so the call under test ends.
+                            Failure = Failure ?? e;
+                            top.Close();
+                        }
+                    }));
                 }
             };
             timer.Start();
@@ -132,6 +146,8 @@ namespace DorsaBex.IMan.Tests
         {
             timer.Stop();
             timer.Dispose();
+            if (Failure != null)
+                throw new Exception("A step failed", Failure);
         }
     }
 
@@ -192,6 +208,13 @@ namespace DorsaBex.IMan.Tests
                 key.DeleteValue(name);
         }
 
+        /// <summary>Types a path into an open or save file dialog and accepts it.</summary>
+        public static void ChooseFile(Form dialog, string path)
+        {
+            dialog.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+            dialog.Controls.OfType<Button>().Single(b => b.Text == "Open" || b.Text == "Save").PerformClick();
+        }
+
         /// <summary>A key typed on a control, through its KeyPress event.</summary>
         public static void Type(Control control, string keys)
         {
@@ -217,13 +240,24 @@ namespace DorsaBex.IMan.Tests
             Until(() => false, ms);
         }
 
+        /// <summary>A free port of 127.0.0.1 below 32000, the most Read &amp; Store's port box takes.</summary>
         public static int FreePort()
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
+            Random random = new Random();
+            while (true)
+            {
+                TcpListener listener = new TcpListener(IPAddress.Loopback, random.Next(20000, 32000));
+                try
+                {
+                    listener.Start();
+                    int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                    listener.Stop();
+                    return port;
+                }
+                catch (SocketException)
+                {
+                }
+            }
         }
     }
 
