@@ -96,6 +96,8 @@ namespace DorsaBex.IMan.Tests
         public DialogResult Answer = DialogResult.OK;
         public readonly Queue<Action<Form>> Steps = new Queue<Action<Form>>();
         public Exception Failure;
+        /// <summary>Called with each message box's text while it is still shown.</summary>
+        public Action<string> Shown;
         readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
         readonly HashSet<Form> answered = new HashSet<Form>();
         bool step_pending;
@@ -111,6 +113,7 @@ namespace DorsaBex.IMan.Tests
                 {
                     answered.Add(top);
                     Messages.Add((string)Ui.Get(top, "msgbox_text"));
+                    if (Shown != null) Shown(Messages.Last());
                     top.DialogResult = Answer;
                 }
                 else if (Steps.Count > 0)
