@@ -15,7 +15,7 @@ namespace IMan_MainMenu
 
         /// <summary>
         /// Location is the program's file path. GetDirectoryName drops the trailing
-        /// separator, so every launch path below adds its own "\\".
+        /// separator, so every launch path below is joined to it with Path.Combine.
         /// </summary>
         private string application_directory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
@@ -255,32 +255,32 @@ namespace IMan_MainMenu
         
         private void ButtonCOMMessenger_Click(object sender, System.EventArgs e)
         {
-            StartApplication(application_directory + "\\com_messenger.exe", "");
+            StartApplication(Path.Combine(application_directory, "com_messenger.exe"), "");
         }
 
         private void ButtonGPSListener_Click(object sender, System.EventArgs e)
         {
-            StartApplication(application_directory + "\\gpslistener.exe", "");
+            StartApplication(Path.Combine(application_directory, "gpslistener.exe"), "");
         }
 
         private void ButtonReadAndStore_Click(object sender, System.EventArgs e)
         {
-            StartApplication(application_directory + "\\read&store.exe", "");
+            StartApplication(Path.Combine(application_directory, "read&store.exe"), "");
         }
 
         private void ButtonBarcodePrinter_Click(object sender, System.EventArgs e)
         {
-            StartApplication(application_directory + "\\barcodeprinter.exe", "");
+            StartApplication(Path.Combine(application_directory, "barcodeprinter.exe"), "");
         }
 
         private void ButtonKeyboardTest_Click(object sender, System.EventArgs e)
         {
-            StartApplication(application_directory + "\\keyboardtest.exe", "");
+            StartApplication(Path.Combine(application_directory, "keyboardtest.exe"), "");
         }
 
         private void ButtonNetworkTestClient_Click(object sender, System.EventArgs e)
         {
-            StartApplication(application_directory + "\\NetworkTestClient.exe", "");
+            StartApplication(Path.Combine(application_directory, "NetworkTestClient.exe"), "");
         }
 
         private void ButtonQuit_Click(object sender, System.EventArgs e)
@@ -305,12 +305,12 @@ namespace IMan_MainMenu
 
         private void ButtonBluetooth_Click(object sender, System.EventArgs e)
         {
-            StartApplication(application_directory + "\\BluetoothComTest.exe", "");
+            StartApplication(Path.Combine(application_directory, "BluetoothComTest.exe"), "");
         }
 
         private void ButtonSVProg_Click(object sender, System.EventArgs e)
         {
-            StartApplication(application_directory + "\\SVProg.exe", "");
+            StartApplication(Path.Combine(application_directory, "SVProg.exe"), "");
         }
     }
 }
