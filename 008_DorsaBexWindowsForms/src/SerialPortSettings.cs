@@ -39,7 +39,7 @@ namespace DorsaBex.Windows.Forms
 			{
 				m_labels[i] = new Label();
 				m_labels[i].Text = captions[i];
-				m_labels[i].Size = new Size(75, 20);
+				m_labels[i].Size = new Size(68, 20);
 				fields[i].Size = new Size(80, 23);
 				fields[i].DropDownStyle = ComboBoxStyle.DropDownList;
 				Controls.Add(m_labels[i]);
@@ -145,7 +145,7 @@ namespace DorsaBex.Windows.Forms
 					else
 					{
 						m_labels[i].Location = new Point(4 + (i / 3) * 155, 4 + (i % 3) * 30);
-						fields[i].Location = new Point(72 + (i / 3) * 155, 2 + (i % 3) * 30);
+						fields[i].Location = new Point(74 + (i / 3) * 155, 2 + (i % 3) * 30);
 					}
 				}
 				ApplyButton.Location = m_vertical_layout ? new Point(80, 4 + fields.Length * 36) : new Point(4, 94);

@@ -42,7 +42,6 @@ namespace DorsaBex.IMan
             this.CancelButton.TabIndex = 2;
             this.CancelButton.Text = "Cancel";
             this.CancelButton.Click += new System.EventHandler(this.CancelButton_Click);
-            this.AcceptButton = this.OKButton;
             this.ClientSize = new Size(161, 96);
             this.ControlBox = false;
             this.Controls.Add(this.CancelButton);

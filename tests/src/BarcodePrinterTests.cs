@@ -12,10 +12,7 @@ namespace DorsaBex.IMan.Tests
     {
         static BarcodePrinter Start()
         {
-            BarcodePrinter form = new BarcodePrinter();
-            form.Show();
-            Ui.Pump(100);
-            return form;
+            return Ui.Show(new BarcodePrinter());
         }
 
         /// <summary>What the printer received, less the cancel bytes sent while it was idle.</summary>

@@ -22,10 +22,7 @@ namespace DorsaBex.IMan.Tests
 
         static Form1 Start()
         {
-            Form1 form = new Form1();
-            form.Show();
-            Ui.Pump(100);
-            return form;
+            return Ui.Show(new Form1());
         }
 
         static void Search(Form1 form)

@@ -16,10 +16,7 @@ namespace DorsaBex.IMan.Tests
 
         static COM_Messenger Start()
         {
-            COM_Messenger form = new COM_Messenger();
-            form.Show();
-            Ui.Pump(100);
-            return form;
+            return Ui.Show(new COM_Messenger());
         }
 
         static string Console(COM_Messenger form)

@@ -25,10 +25,7 @@ namespace DorsaBex.IMan.Tests
 
         static GPS_Listener Start()
         {
-            GPS_Listener form = new GPS_Listener();
-            form.Show();
-            Ui.Pump(100);
-            return form;
+            return Ui.Show(new GPS_Listener());
         }
 
         static string Label(Form form, string name)

@@ -184,6 +184,14 @@ namespace DorsaBex.IMan.Tests
             throw new MissingMethodException(target.GetType().Name, name);
         }
 
+        /// <summary>Shows a form as its program does and lets it settle.</summary>
+        public static T Show<T>(T form) where T : Form
+        {
+            form.Show();
+            Pump(100);
+            return form;
+        }
+
         /// <summary>
         /// A user's click: the button's tab is brought to the front first, and a hidden or
         /// disabled button does nothing.

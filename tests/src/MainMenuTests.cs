@@ -19,10 +19,7 @@ namespace DorsaBex.IMan.Tests
 
         static VerticaliManMenu Start()
         {
-            VerticaliManMenu menu = new VerticaliManMenu();
-            menu.Show();
-            Ui.Pump(100);
-            return menu;
+            return Ui.Show(new VerticaliManMenu());
         }
 
         [Fact]

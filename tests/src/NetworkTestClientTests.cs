@@ -17,10 +17,7 @@ namespace DorsaBex.IMan.Tests
 
         static NetworkTestClient Start()
         {
-            NetworkTestClient form = new NetworkTestClient();
-            form.Show();
-            Ui.Pump(100);
-            return form;
+            return Ui.Show(new NetworkTestClient());
         }
 
         static void SelectLoopback(NetworkTestClient form)

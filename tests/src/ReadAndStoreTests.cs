@@ -15,10 +15,7 @@ namespace DorsaBex.IMan.Tests
     {
         static ReadAndStore Start()
         {
-            ReadAndStore form = new ReadAndStore();
-            form.Show();
-            Ui.Pump(100);
-            return form;
+            return Ui.Show(new ReadAndStore());
         }
 
         static void Read(ReadAndStore form, string id)
