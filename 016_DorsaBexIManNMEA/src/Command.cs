@@ -11,6 +11,7 @@ namespace DorsaBex.IMan.NMEA
     {
         private string _sentence;
         private string _checksum;
+        private string _body;
 
         public string Name = "";
         public List<string> Fields = new List<string>();
@@ -36,7 +37,8 @@ namespace DorsaBex.IMan.NMEA
                 end = text.Length;
             }
 
-            string[] parts = text.Substring(start + 1, end - start - 1).Split(',');
+            _body = text.Substring(start + 1, end - start - 1);
+            string[] parts = _body.Split(',');
             Name = parts[0];
             for (int i = 1; i < parts.Length; i++)
             {
@@ -59,12 +61,10 @@ namespace DorsaBex.IMan.NMEA
                     return false;
                 }
 
-                string text = _sentence.Trim();
-                int start = text.IndexOf('$');
                 int sum = 0;
-                for (int i = start + 1; text[i] != '*'; i++)
+                foreach (char c in _body)
                 {
-                    sum ^= text[i];
+                    sum ^= c;
                 }
                 return sum == value;
             }
