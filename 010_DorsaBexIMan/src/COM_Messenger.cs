@@ -248,10 +248,11 @@ namespace DorsaBex.IMan
 			// CloseSerialPort removes this handler before closing the port.
 			this._serial_port.DataReceived += new SerialDataReceivedEventHandler( this.SerialPort_DataReceived );
 
-			// result starts as Cancel, so a successful Open ends the loop after one pass.
+			// result is reset on each pass, so a successful Open ends the loop.
 			DialogResult result = DialogResult.Cancel;
 			do
 			{
+				result = DialogResult.Cancel;
 				try
 				{
 					this._serial_port.Open();
@@ -383,7 +384,7 @@ namespace DorsaBex.IMan
 
 		/// <summary>
 		/// The port is opened before the command is checked. Returns false for a null or empty
-		/// command or a write timeout, and true otherwise. Only true lets callers clear the input.
+		/// command, a port left closed by Cancel or a write timeout, and true otherwise. Only true lets callers clear the input.
 		/// </summary>
 		private bool SendCommand( SerialCommand command )
 		{
@@ -391,7 +392,7 @@ namespace DorsaBex.IMan
 			{
 				this.ConfigureSerialPort();
 
-				if ( command == null || command.Data.Length < 1 )
+				if ( command == null || command.Data.Length < 1 || ! this._serial_port.IsOpen )
 				{
 					return false;
 				}
@@ -437,8 +438,7 @@ namespace DorsaBex.IMan
 			// when no command is set.
 			if ( this.CurrentCommand == null )
 			{
-				this.CurrentCommand = new SerialCommand( this.Encoding.GetBytes( this.CommandTextBox.Text ) );
-				this.CurrentCommand.Type = SerialCommand.SerialCommandType.ASCII;
+				this.CurrentCommand = new SerialCommand( ( this.Encoding ?? System.Text.Encoding.ASCII ).GetBytes( this.CommandTextBox.Text ) ) { Type = SerialCommand.SerialCommandType.ASCII };
 			}
 
 			if ( this.SendCommand( this.CurrentCommand ) )
@@ -456,14 +456,12 @@ namespace DorsaBex.IMan
 			{
 				if ( this.Encoding != null )
 				{
-					this.CurrentCommand = new SerialCommand( this.Encoding.GetBytes( this.CommandTextBox.Text ) );
+					this.CurrentCommand = new SerialCommand( this.Encoding.GetBytes( this.CommandTextBox.Text ) ) { Type = SerialCommand.SerialCommandType.ASCII };
 				}
 				else
 				{
-					this.CurrentCommand = new SerialCommand( System.Text.Encoding.ASCII.GetBytes( this.CommandTextBox.Text ) );
+					this.CurrentCommand = new SerialCommand( System.Text.Encoding.ASCII.GetBytes( this.CommandTextBox.Text ) ) { Type = SerialCommand.SerialCommandType.ASCII };
 				}
-
-				this.CurrentCommand.Type = SerialCommand.SerialCommandType.ASCII;
 
 				if ( this.SendCommand( this.CurrentCommand ) )
 				{
@@ -475,8 +473,9 @@ namespace DorsaBex.IMan
 
 		private void CommandTextBox_GotFocus( object sender, EventArgs e )
 		{
-			// In BINARY and COMMAND modes nothing is typed into the box. Focus moves to Send, and
-			// a dialog sets CurrentCommand. ASCII mode shows the soft input panel.
+			// In BINARY and COMMAND modes nothing is typed into the box. Once this focus change has
+			// finished, focus moves to Send and a dialog sets CurrentCommand, as on a mode change.
+			// ASCII mode shows the soft input panel.
 			switch ( ( string )this.InputModeSelector.SelectedItem )
 			{
 				case "ASCII":
@@ -484,13 +483,8 @@ namespace DorsaBex.IMan
 					break;
 
 				case "BINARY":
-					this.SendButton.Focus();
-					this.CurrentCommand = BinaryCommandDialog.ShowInputDialog( this.CurrentCommand, SerialCommand.SerialCommandType.HEX );
-					break;
-
 				case "COMMAND":
-					this.SendButton.Focus();
-					this.CurrentCommand = CommandSelectionDialog.ShowInputDialog();
+					this.BeginInvoke( new EventHandler( this.InputModeSelector_SelectedIndexChanged ), new object[] { sender, e } );
 					break;
 			}
 		}

@@ -3,8 +3,10 @@
  * A serial port "COMn:" is the device path held in the environment variable COMn (for example
  * COM3=/tmp/printer, a socat pty); an unset variable, or any other name, fails with error 2.
  * The display orientation starts from the variable DISPLAY_ORIENTATION (0 landscape, 1 portrait
- * at 90 degrees) and lives as long as the process.
+ * at 90 degrees) and lives as long as the process. GetKeyState reads the keyboard of the X display
+ * the program runs on (DISPLAY), through libX11 loaded at run time.
  */
+#include <dlfcn.h>
 #include <errno.h>
 #include <fcntl.h>
 #include <poll.h>
@@ -309,4 +311,36 @@ int ChangeDisplaySettingsEx(const char *device, DEVMODE *mode, void *hwnd, int f
     return -1;
 }
 
-short GetKeyState(int key) { return 0; }
+#define VK_CONTROL 0x11
+
+/* The high bit is set while the key is held. Only VK_CONTROL is known; any other key, or no X
+ * display, answers 0. */
+short GetKeyState(int key)
+{
+    static const unsigned long control_keysyms[] = { 0xffe3, 0xffe4 }; /* Control_L, Control_R */
+    static void *x11, *display;
+    static int (*query_keymap)(void *, char *);
+    static unsigned char (*keysym_to_keycode)(void *, unsigned long);
+    char keys[32];
+    int i;
+
+    if (key != VK_CONTROL)
+        return 0;
+    if (!display) {
+        void *(*open_display)(const char *);
+        if (!x11 && !(x11 = dlopen("libX11.so.6", RTLD_LAZY)))
+            return 0;
+        open_display = dlsym(x11, "XOpenDisplay");
+        query_keymap = dlsym(x11, "XQueryKeymap");
+        keysym_to_keycode = dlsym(x11, "XKeysymToKeycode");
+        if (!(display = open_display(NULL)))
+            return 0;
+    }
+    query_keymap(display, keys);
+    for (i = 0; i < 2; i++) {
+        unsigned char code = keysym_to_keycode(display, control_keysyms[i]);
+        if (code && (keys[code / 8] & (1 << (code % 8))))
+            return (short)0x8000;
+    }
+    return 0;
+}

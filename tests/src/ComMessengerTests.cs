@@ -52,6 +52,40 @@ namespace DorsaBex.IMan.Tests
         }
 
         [Fact]
+        public void SendAsTheFirstActionSendsTheTypedLine()
+        {
+            Ui.ClearSettings("COM_Messenger");
+            using (Pty peer = new Pty().As("COM1"))
+            {
+                COM_Messenger form = Start();
+                Ui.Get<TextBox>(form, "CommandTextBox").Text = "first";
+                Ui.Click(Ui.Get<Button>(form, "SendButton"));
+                Assert.Equal("first\r\n", peer.ReadText());
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void RetryOnceTheDeviceIsThereSendsTheLineOnce()
+        {
+            Ui.ClearSettings("COM_Messenger");
+            using (Pty peer = new Pty())
+            using (Modal modal = new Modal())
+            using (modal.RetryWhenPlugged(peer, "COM1"))
+            {
+                COM_Messenger form = Start();
+                TextBox box = Ui.Get<TextBox>(form, "CommandTextBox");
+                box.Text = "line";
+                Ui.Type(box, "\r");
+                Assert.Equal("line\r\n", peer.ReadText());
+                peer.Write("OK\r\n");
+                Assert.True(Ui.Until(() => Console(form).EndsWith("OK")), Console(form));
+                Assert.Single(modal.Messages);
+                form.Close();
+            }
+        }
+
+        [Fact]
         public void BinaryModeSendsTheTypedBytesAndRefusesBadHex()
         {
             Ui.ClearSettings("COM_Messenger");
@@ -83,6 +117,18 @@ namespace DorsaBex.IMan.Tests
                 Assert.EndsWith(">0d0a41<\r\n", Console(form));
                 peer.Write("\x01\x02");
                 Assert.True(Ui.Until(() => Console(form).EndsWith("0102")), Console(form));
+
+                // A tap into the box opens the dialog once; Send then sends its command.
+                modal.Then<BinaryCommandDialog>(d => Enter(d, "CommandTextBox", "0304"));
+                modal.Then<BinaryCommandDialog>(d =>
+                {
+                    Ui.Get<ComboBox>(form, "InputModeSelector").SelectedItem = "ASCII";
+                    Ui.Click(Ui.Get<Button>(d, "CancelButton"));
+                });
+                XTest.Tap(Ui.Get<TextBox>(form, "CommandTextBox"));
+                XTest.Tap(Ui.Get<Button>(form, "SendButton"));
+                Assert.Equal(new byte[] { 0x03, 0x04 }, peer.Read());
+                Assert.Single(modal.Steps);
                 form.Close();
             }
         }
@@ -134,7 +180,7 @@ namespace DorsaBex.IMan.Tests
         public void CustomButtonPicksItsCommandOnceThenSendsIt()
         {
             Ui.ClearSettings("COM_Messenger");
-            File.WriteAllText(CommandsFile, "modem, hello, ASCII, HI$0d,\n");
+            File.WriteAllText(CommandsFile, "modem, hello, ASCII, HI$0d,\nmodem, bye, ASCII, BYE,\n");
             SerialCommand.LoadPredefinedCommands();
             using (Pty peer = new Pty().As("COM1"))
             using (Modal modal = new Modal())
@@ -148,6 +194,18 @@ namespace DorsaBex.IMan.Tests
                 Ui.Click(c1);
                 Ui.Click(c1);
                 Assert.Equal("HI\r\r\nHI\r\r\n", peer.ReadText());
+
+                // With Ctrl held the picker reassigns the button.
+                modal.Then<CommandSelectionDialog>(d =>
+                {
+                    Ui.Get<ListBox>(d, "CommandListBox").SelectedIndex = 1;
+                    Ui.Click(Ui.Get<Button>(d, "OKButton"));
+                });
+                XTest.WhileHeld(XTest.Control, () => Ui.Click(c1));
+                Assert.Empty(modal.Steps);
+                Assert.Empty(peer.Read());
+                Ui.Click(c1);
+                Assert.Equal("BYE\r\n", peer.ReadText());
                 form.Close();
             }
             File.Delete(CommandsFile);
@@ -183,8 +241,10 @@ namespace DorsaBex.IMan.Tests
                 Ui.Pump(200);
                 Environment.SetEnvironmentVariable("COM9", null);
                 box.Text = "three";
-                // After Cancel the send goes on to the closed port, which throws.
-                Assert.IsType<SerialPortException>(Record.Exception(() => Ui.Type(box, "\r")).InnerException);
+                // After Cancel nothing is sent and the typed text stays.
+                Ui.Type(box, "\r");
+                Assert.Equal("three", box.Text);
+                Assert.DoesNotContain(">three", Console(form));
                 Assert.Single(modal.Messages);
                 Assert.StartsWith("Could not connect to COM9:: ", modal.Messages[0]);
                 form.Close();

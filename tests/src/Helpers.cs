@@ -145,12 +145,71 @@ namespace DorsaBex.IMan.Tests
             Steps.Enqueue(form => step(Assert.IsType<T>(form)));
         }
 
+        /// <summary>
+        /// Answers the first message box with Retry once device stands as variable, any later
+        /// one with Cancel. After watchdogMs the variable is cleared, so a retry loop that never
+        /// ends shows a second box instead of hanging the run.
+        /// </summary>
+        public IDisposable RetryWhenPlugged(Pty device, string variable, int watchdogMs = 5000)
+        {
+            Environment.SetEnvironmentVariable(variable, null);
+            Answer = DialogResult.Retry;
+            Shown = text =>
+            {
+                if (Messages.Count == 1) device.As(variable);
+                else Answer = DialogResult.Cancel;
+            };
+            return new System.Threading.Timer(state => Environment.SetEnvironmentVariable(variable, null), null, watchdogMs, Timeout.Infinite);
+        }
+
         public void Dispose()
         {
             timer.Stop();
             timer.Dispose();
             if (Failure != null)
                 throw new Exception("A step failed", Failure);
+        }
+    }
+
+    /// <summary>The X display the tests run on, driven through the XTEST extension as a person would.</summary>
+    public static class XTest
+    {
+        public const ulong Control = 0xffe3;
+        [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(string name);
+        [DllImport("libX11.so.6")] static extern byte XKeysymToKeycode(IntPtr display, ulong keysym);
+        [DllImport("libX11.so.6")] static extern int XSync(IntPtr display, bool discard);
+        [DllImport("libXtst.so.6")] static extern int XTestFakeKeyEvent(IntPtr display, uint keycode, bool press, ulong delay);
+        [DllImport("libXtst.so.6")] static extern int XTestFakeButtonEvent(IntPtr display, uint button, bool press, ulong delay);
+        [DllImport("libXtst.so.6")] static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, ulong delay);
+
+        static readonly IntPtr display = XOpenDisplay(null);
+
+        /// <summary>Runs the action while the key is held down.</summary>
+        public static void WhileHeld(ulong keysym, Action action)
+        {
+            uint keycode = XKeysymToKeycode(display, keysym);
+            XTestFakeKeyEvent(display, keycode, true, 0);
+            XSync(display, false);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                XTestFakeKeyEvent(display, keycode, false, 0);
+                XSync(display, false);
+            }
+        }
+
+        /// <summary>A tap of the pointer in the middle of a control, then the events it raises.</summary>
+        public static void Tap(Control control)
+        {
+            System.Drawing.Point point = control.PointToScreen(new System.Drawing.Point(control.Width / 2, control.Height / 2));
+            XTestFakeMotionEvent(display, -1, point.X, point.Y, 0);
+            XTestFakeButtonEvent(display, 1, true, 0);
+            XTestFakeButtonEvent(display, 1, false, 0);
+            XSync(display, false);
+            Ui.Pump(300);
         }
     }
 
