@@ -377,6 +377,7 @@ namespace DorsaBex.IMan
 					// The canceling thread started in SerialPortSettings_SettingsChanged is
 					// stopped once the printer is open.
 					SerialPrinter.StopCancelingThread();
+					result = DialogResult.OK;
 				}
 				catch (SerialPortException exc)
 				{
@@ -389,6 +390,7 @@ namespace DorsaBex.IMan
 						MessageBoxDefaultButton.Button2);
 				}
 			} while (result == DialogResult.Retry);
+			if (result == DialogResult.Cancel) return;
 			printer.Write("********* Report start *********\n");
 			printer.WriteLine(
 				string.Format("      Total records: {0,2}", //removed spaces because of bug in printer
@@ -626,6 +628,7 @@ namespace DorsaBex.IMan
 			DialogResult result = DialogResult.OK;
 			do
 			{
+				result = DialogResult.OK;
 				gps_port = GPSSerialPortSettings.Port;
 				// One Listener is kept across retries and only its Port is replaced; StopListening
 				// nulls it so the next start builds a new one.

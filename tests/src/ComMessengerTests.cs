@@ -71,12 +71,12 @@ namespace DorsaBex.IMan.Tests
             Ui.ClearSettings("COM_Messenger");
             using (Pty peer = new Pty())
             using (Modal modal = new Modal())
-            using (modal.RetryWhenPlugged(peer, "COM1"))
             {
+                modal.RetryWhenPlugged(peer, "COM1");
                 COM_Messenger form = Start();
                 TextBox box = Ui.Get<TextBox>(form, "CommandTextBox");
                 box.Text = "line";
-                Ui.Type(box, "\r");
+                Ui.Bounded(() => Ui.Type(box, "\r"));
                 Assert.Equal("line\r\n", peer.ReadText());
                 peer.Write("OK\r\n");
                 Assert.True(Ui.Until(() => Console(form).EndsWith("OK")), Console(form));

@@ -146,11 +146,10 @@ namespace DorsaBex.IMan.Tests
         }
 
         /// <summary>
-        /// Answers the first message box with Retry once device stands as variable, any later
-        /// one with Cancel. After watchdogMs the variable is cleared, so a retry loop that never
-        /// ends shows a second box instead of hanging the run.
+        /// The device is missing until the first message box, which plugs it in as variable and
+        /// is answered with Retry; any later box gets Cancel.
         /// </summary>
-        public IDisposable RetryWhenPlugged(Pty device, string variable, int watchdogMs = 5000)
+        public void RetryWhenPlugged(Pty device, string variable)
         {
             Environment.SetEnvironmentVariable(variable, null);
             Answer = DialogResult.Retry;
@@ -159,7 +158,6 @@ namespace DorsaBex.IMan.Tests
                 if (Messages.Count == 1) device.As(variable);
                 else Answer = DialogResult.Cancel;
             };
-            return new System.Threading.Timer(state => Environment.SetEnvironmentVariable(variable, null), null, watchdogMs, Timeout.Infinite);
         }
 
         public void Dispose()
@@ -303,6 +301,30 @@ namespace DorsaBex.IMan.Tests
                 Thread.Sleep(20);
             }
             return true;
+        }
+
+        /// <summary>
+        /// Runs the action on this thread; if it still runs after ms, it is aborted and the test
+        /// fails instead of hanging the run.
+        /// </summary>
+        public static void Bounded(Action action, int ms = 10000)
+        {
+            Thread thread = Thread.CurrentThread;
+            object gate = new object();
+            bool done = false;
+            using (new System.Threading.Timer(state => { lock (gate) if (!done) thread.Abort(); }, null, ms, Timeout.Infinite))
+            {
+                try
+                {
+                    action();
+                    lock (gate) done = true;
+                }
+                catch (ThreadAbortException)
+                {
+                    Thread.ResetAbort();
+                    throw new TimeoutException("Still running after " + ms + " ms");
+                }
+            }
         }
 
         public static void Pump(int ms)

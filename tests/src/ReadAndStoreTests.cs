@@ -119,6 +119,62 @@ namespace DorsaBex.IMan.Tests
         }
 
         [Fact]
+        public void PrintCancelledOnAMissingPrinterWritesNothingAndGoesOn()
+        {
+            Ui.ClearSettings("ReadAndStore");
+            Environment.SetEnvironmentVariable("COM3", null);
+            using (Modal modal = new Modal { Answer = DialogResult.Cancel })
+            {
+                ReadAndStore form = Start();
+                form.AddRFIDRecord(new RFIDRecord("A1", DateTime.Now));
+                Ui.Click(Ui.Get<Button>(form, "PrintButton"));
+                Assert.StartsWith("Could not connect to printer on port COM3: ", modal.Messages.Single());
+                Assert.False(form.printer.IsOpen);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void PrintRetriedOnceThePrinterIsTherePrintsTheReportOnce()
+        {
+            Ui.ClearSettings("ReadAndStore");
+            using (Pty printer = new Pty())
+            using (Modal modal = new Modal())
+            {
+                modal.RetryWhenPlugged(printer, "COM3");
+                ReadAndStore form = Start();
+                form.AddRFIDRecord(new RFIDRecord("A1", DateTime.Now));
+                Ui.Bounded(() => Ui.Click(Ui.Get<Button>(form, "PrintButton")));
+                string report = printer.ReadText();
+                Assert.Single(modal.Messages);
+                Assert.Equal(report.IndexOf("Report start"), report.LastIndexOf("Report start"));
+                Assert.EndsWith("********** Report end **********\n\r\n\r\n\r\n\r\n\r\n", report);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void EnableGpsRetriedOnceTheReceiverIsThereGivesTheNextRecordItsPosition()
+        {
+            Ui.ClearSettings("ReadAndStore");
+            using (Pty gps = new Pty())
+            using (Modal modal = new Modal())
+            {
+                modal.RetryWhenPlugged(gps, "COM4");
+                ReadAndStore form = Start();
+                CheckBox enable = Ui.Get<CheckBox>(form, "EnableGPSCheckBox");
+                Ui.Bounded(() => Ui.Click(enable));
+                Assert.Single(modal.Messages);
+                Assert.True(enable.Checked && form.IsListening());
+                gps.Write("$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*47\r\n");
+                Assert.True(Ui.Until(() => form.last_position != null));
+                Read(form, "A1");
+                Assert.Equal("48° 07' 02\" N 11° 31' 00\" E", form.records.Single().Location.ToString());
+                form.Close();
+            }
+        }
+
+        [Fact]
         public void UploadSendsTheRecordsToTheFtpFolderAndReportsErrors()
         {
             Ui.ClearSettings("ReadAndStore");
