@@ -39,17 +39,17 @@ namespace DorsaBex.IMan
 		}
 
 		/// <summary>
-		/// Returns a new port built from the dialog's fields on OK, or null on Cancel.
+		/// Returns a new port built from the dialog's fields on OK, or null on Cancel or when a
+		/// field is invalid (the control's message says so).
 		/// </summary>
 		public static SerialPort ShowPortSettingsDialog(SerialPort port)
 		{
 			PortSettingsWindow window = new PortSettingsWindow();
 			window.PortSettings.Port = port;
-			if (window.ShowDialog() != DialogResult.OK)
+			if (window.ShowDialog() != DialogResult.OK || !window.PortSettings.Apply())
 			{
 				return null;
 			}
-			window.PortSettings.Port = null;
 			return window.PortSettings.Port;
 		}
 	}

@@ -155,14 +155,25 @@ namespace DorsaBex.Windows.Forms
 
 		private void ApplyButton_Click(object sender, EventArgs e)
 		{
+			Apply();
+		}
+
+		/// <summary>
+		/// Makes a port built from the fields the Port. A bad field shows a message, puts the held
+		/// port's settings back in the fields and returns false.
+		/// </summary>
+		internal bool Apply()
+		{
 			try
 			{
 				Port = PortFromFields();
+				return true;
 			}
 			catch (FormatException)
 			{
 				MessageBox.Show("Invalid port settings", "Port settings", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
 				UpdateControl();
+				return false;
 			}
 		}
 	}

@@ -338,6 +338,7 @@ namespace BluetoothComTest
             //
             // buttonPair
             //
+            this.buttonPair.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
             this.buttonPair.Location = new System.Drawing.Point(3, 126);
             this.buttonPair.Name = "buttonPair";
             this.buttonPair.Size = new System.Drawing.Size(298, 20);
@@ -354,6 +355,7 @@ namespace BluetoothComTest
             //
             // buttonSearchforDevices
             //
+            this.buttonSearchforDevices.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
             this.buttonSearchforDevices.Location = new System.Drawing.Point(3, 105);
             this.buttonSearchforDevices.Name = "buttonSearchforDevices";
             this.buttonSearchforDevices.Size = new System.Drawing.Size(298, 20);
@@ -395,6 +397,7 @@ namespace BluetoothComTest
             //
             // buttonSendViaCOM
             //
+            this.buttonSendViaCOM.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
             this.buttonSendViaCOM.Location = new System.Drawing.Point(196, 30);
             this.buttonSendViaCOM.Name = "buttonSendViaCOM";
             this.buttonSendViaCOM.Size = new System.Drawing.Size(93, 20);

@@ -99,6 +99,7 @@ namespace GPSListener
             // 
             // PortSettingsButton
             // 
+            this.PortSettingsButton.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
             this.PortSettingsButton.Location = new System.Drawing.Point(213, 34);
             this.PortSettingsButton.Name = "PortSettingsButton";
             this.PortSettingsButton.Size = new System.Drawing.Size(94, 19);
@@ -158,6 +159,7 @@ namespace GPSListener
             // 
             // ConnectButton
             // 
+            this.ConnectButton.Font = new System.Drawing.Font("Tahoma", 8F, System.Drawing.FontStyle.Regular);
             this.ConnectButton.Location = new System.Drawing.Point(161, 8);
             this.ConnectButton.Name = "ConnectButton";
             this.ConnectButton.Size = new System.Drawing.Size(146, 20);

@@ -58,10 +58,13 @@ namespace DorsaBex.IMan.NMEA
             return direction.ToString().Substring(0, 1);
         }
 
+        /// <summary>
+        /// Whole seconds are shown, cut and not rounded, so 59.7 shows as 59 and never as 60.
+        /// </summary>
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "{0:00}° {1:00}' {2:00}\" {3}",
-                Degrees, Minutes, Seconds, DirectionToString(Direction));
+                Degrees, Minutes, (int)Seconds, DirectionToString(Direction));
         }
     }
 

@@ -81,6 +81,24 @@ namespace DorsaBex.IMan.Tests
         }
 
         [Fact]
+        public void SecondsJustBelowAMinuteShowAs59AndKeepTheirValue()
+        {
+            Ui.ClearSettings("GPS_Listener");
+            const string sentence = "$GPGGA,123519,4807.995,N,01131.9999,E,1,08,0.9,545.4,M,46.9,M,,*79\r\n";
+            using (Pty receiver = new Pty().As("COM4"))
+            {
+                GPS_Listener form = Start();
+                Ui.Click(Ui.Get<Button>(form, "ConnectButton"));
+                receiver.Write(sentence);
+                Assert.True(Ui.Until(() => Label(form, "LatitudeLabel").StartsWith("48")));
+                Assert.Equal("48° 07' 59\" N", Label(form, "LatitudeLabel"));
+                Assert.Equal("11° 31' 59\" E", Label(form, "LongitudeLabel"));
+                Assert.Equal(59.7, new GPGGA(new Command(sentence)).Position.Latitude.Seconds);
+                form.Close();
+            }
+        }
+
+        [Fact]
         public void CommandButtonsSendTheirSirfSentences()
         {
             Ui.ClearSettings("GPS_Listener");
@@ -101,7 +119,7 @@ namespace DorsaBex.IMan.Tests
         }
 
         [Fact]
-        public void PortDialogReplacesThePortOnOkKeepsItOnCancelAndAMissingPortIsReported()
+        public void PortDialogReplacesThePortOnOkKeepsItOnCancelOrABadFieldAndAMissingPortIsReported()
         {
             Ui.ClearSettings("GPS_Listener");
             Environment.SetEnvironmentVariable("COM8", null);
@@ -111,6 +129,15 @@ namespace DorsaBex.IMan.Tests
                 SerialPort first = Ui.Get<SerialPort>(form, "gps_port");
                 modal.Then<PortSettingsWindow>(d => Ui.Click(Ui.Get<Button>(d, "CancelButton")));
                 Ui.Click(Ui.Get<Button>(form, "PortSettingsButton"));
+                Assert.Same(first, Ui.Get<SerialPort>(form, "gps_port"));
+
+                modal.Then<PortSettingsWindow>(d =>
+                {
+                    Ui.Get<ComboBox>(Ui.Get<SerialPortSettings>(d, "PortSettings"), "BaudRateComboBox").Text = "abc";
+                    Ui.Click(Ui.Get<Button>(d, "OKButton"));
+                });
+                Ui.Click(Ui.Get<Button>(form, "PortSettingsButton"));
+                Assert.Equal("Invalid port settings", modal.Messages.Single());
                 Assert.Same(first, Ui.Get<SerialPort>(form, "gps_port"));
 
                 modal.Then<PortSettingsWindow>(d =>
@@ -127,8 +154,8 @@ namespace DorsaBex.IMan.Tests
 
                 Ui.Click(Ui.Get<Button>(form, "ConnectButton"));
                 Assert.False(Connected(form));
-                Assert.Single(modal.Messages);
-                Assert.StartsWith("Could not connect to COM8:: ", modal.Messages[0]);
+                Assert.Equal(2, modal.Messages.Count);
+                Assert.StartsWith("Could not connect to COM8:: ", modal.Messages[1]);
                 form.Close();
             }
         }
