@@ -204,8 +204,8 @@ namespace IMan_MainMenu
         }
 
         /// <summary>
-        /// This blocks the UI thread until the child process exits. The menu does not repaint or
-        /// handle input in the meantime.
+        /// The menu hides while the child process runs and shows again from its Exited event, so
+        /// the UI thread is not blocked in the meantime.
         /// </summary>
         private void StartApplication(string file_path, string args)
         {
@@ -219,6 +219,9 @@ namespace IMan_MainMenu
             }
 
             application_process.EnableRaisingEvents = true;
+            // Exited is raised on another thread; Invoke shows the menu on the UI thread, whether
+            // the child ended normally or not.
+            application_process.Exited += new EventHandler((s, ea) => { this.Invoke(new MethodInvoker(this.Show)); });
             application_process.StartInfo = new ProcessStartInfo(file_path, args);
             try
             {
@@ -241,12 +244,6 @@ namespace IMan_MainMenu
             // The menu is hidden only after a successful start, so on any failure it stays visible
             // behind the message box.
             this.Hide();
-
-            application_process.WaitForExit();
-
-            // The menu is shown again when the child exits, whether the child ended normally or
-            // not.
-            this.Show();
         }
 
         private void MainWindow_Load(object sender, System.EventArgs e)

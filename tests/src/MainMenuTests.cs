@@ -74,22 +74,14 @@ namespace DorsaBex.IMan.Tests
             for (int i = 0; i < programs.GetLength(0); i++)
             {
                 string program = programs[i, 1];
-                bool hidden = true, running = false;
-                Thread watcher = new Thread(() =>
-                {
-                    Process child = Running(program);
-                    if (child == null) return;
-                    Thread.Sleep(1500);
-                    running = !child.HasExited;
-                    hidden = !menu.Visible;
-                    child.Kill();
-                });
-                watcher.Start();
-                Ui.Click(Ui.Get<ImageButton>(menu, programs[i, 0]));
-                watcher.Join();
-                Assert.True(running, program + " did not keep running");
-                Assert.True(hidden, "the menu stayed visible while " + program + " ran");
-                Assert.True(menu.Visible);
+                Ui.Bounded(() => Ui.Click(Ui.Get<ImageButton>(menu, programs[i, 0])));
+                Process child = Running(program);
+                Assert.True(child != null, program + " did not start");
+                Ui.Pump(1500);
+                Assert.False(child.HasExited, program + " did not keep running");
+                Assert.False(menu.Visible, "the menu stayed visible while " + program + " ran");
+                child.Kill();
+                Assert.True(Ui.Until(() => menu.Visible, 10000), "the menu did not come back after " + program);
             }
             menu.Close();
         }
