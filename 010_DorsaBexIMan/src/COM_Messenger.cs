@@ -384,7 +384,8 @@ namespace DorsaBex.IMan
 
 		/// <summary>
 		/// The port is opened before the command is checked. Returns false for a null or empty
-		/// command, a port left closed by Cancel or a write timeout, and true otherwise. Only true lets callers clear the input.
+		/// command, a port left closed by Cancel or a write timeout, and true otherwise. Only true
+		/// lets callers clear the input.
 		/// </summary>
 		private bool SendCommand( SerialCommand command )
 		{
