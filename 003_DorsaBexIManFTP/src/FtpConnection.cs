@@ -56,6 +56,7 @@ namespace DorsaBex.IMan.FTP
         volatile byte[] buffer = new byte[2048];
         volatile ManualResetEvent wait_for_receive;
         volatile int bytes_received;
+        volatile bool receive_pending;
 
         /// <summary>
         /// Lines split from received text that are still unprocessed; also serves as the lock for
@@ -84,6 +85,7 @@ namespace DorsaBex.IMan.FTP
 
             RemoteEndPoint = endpoint;
             Connection = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            receive_pending = false;
             // A 1024-byte receive buffer is asked for; replies longer than one read come in over
             // several callbacks.
             Connection.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, 1024);
@@ -94,6 +96,7 @@ namespace DorsaBex.IMan.FTP
             }
             catch (SocketException)
             {
+                Connection.Close();
                 return false;
             }
 
@@ -347,6 +350,7 @@ namespace DorsaBex.IMan.FTP
             {
                 if (file_stream != null)
                     file_stream.Close();
+                CloseDataConnection();
             }
 
             // Reads the completion reply that follows the earlier preliminary reply to STOR.
@@ -366,6 +370,8 @@ namespace DorsaBex.IMan.FTP
             // parse the server's response to find the ip and port values.
             int br = response.Text.IndexOf('(') + 1;
             int er = response.Text.IndexOf(')');
+            if (er < br)
+                return false;
 
             Regex ec = new Regex("(\\d+),(\\d+),(\\d+),(\\d+),(\\d+),(\\d+)");
             // Six decimal numbers: four address bytes, then port high and low bytes.
@@ -445,8 +451,14 @@ namespace DorsaBex.IMan.FTP
                     wait_for_receive = new ManualResetEvent(false);
                     wait_for_receive.Reset();
 
-                    Connection.BeginReceive(buffer, 0, buffer.Length, SocketFlags.None,
-                                            new AsyncCallback(receive_callback), Connection);
+                    // A receive left pending by an earlier wait is waited on again rather than
+                    // starting a second one on the same buffer.
+                    if (!receive_pending)
+                    {
+                        receive_pending = true;
+                        Connection.BeginReceive(buffer, 0, buffer.Length, SocketFlags.None,
+                                                new AsyncCallback(receive_callback), Connection);
+                    }
 
                     wait_for_receive.WaitOne(timeout, false);
 
@@ -602,8 +614,6 @@ namespace DorsaBex.IMan.FTP
                 bytes_received = s.EndReceive(result);
                 lock(received_response)
                     received_response.Append(Encoding.ASCII.GetString(buffer, 0, bytes_received).Trim(new char[] {'\0'}));
-
-                bytes_received = 0; // <- ensures termination of response loop in ReceiveResponse method
             }
             catch (SocketException)
             {
@@ -616,6 +626,7 @@ namespace DorsaBex.IMan.FTP
 
             // Set on every path, errors included, so the waiting receive never hangs past its
             // timeout.
+            receive_pending = false;
             wait_for_receive.Set();
         }
 
@@ -671,7 +682,10 @@ namespace DorsaBex.IMan.FTP
             if (PassiveMode)
             {
                 if (!EnablePassiveMode())
+                {
+                    data_connection.Close();
                     return null;
+                }
             }
             else
             {
@@ -699,6 +713,7 @@ namespace DorsaBex.IMan.FTP
             }
             catch (SocketException)
             {
+                data_connection.Close();
                 return null;
             }
 

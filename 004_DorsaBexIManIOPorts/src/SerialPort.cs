@@ -30,6 +30,7 @@ namespace DorsaBex.IMan.IO.Ports
         protected int _write_buffer_size;
         protected int _read_buffer_size;
         protected List<Byte> _in_buffer = new List<Byte>();
+        protected StringBuilder _line_buffer = new StringBuilder( 128 );
 
         public Encoding Encoding;
 
@@ -341,11 +342,13 @@ namespace DorsaBex.IMan.IO.Ports
             // If the reading thread is disabled
             if( _data_receiver_thread == null )
             {
-                //Attempt to read count bytes from the serial port into the buffer array.
-                if( !CEAPI.ReadFile( _hPort, buffer, ( int )count, ref received_bytes, 0 ) )
+                //Attempt to read count bytes from the serial port into the buffer array at offset.
+                var read_buffer = new Byte[ count ];
+                if( !CEAPI.ReadFile( _hPort, read_buffer, ( int )count, ref received_bytes, 0 ) )
                 {
                     throw new SerialPortException( this, "Failed to read " + count + " bytes from port '" + PortName + "'" );
                 }
+                Array.Copy( read_buffer, 0, buffer, offset, received_bytes );
             }
             else
             {
@@ -360,7 +363,7 @@ namespace DorsaBex.IMan.IO.Ports
                         if( count-- < 1 )
                             break;
 
-                        buffer[ received_bytes ] = b;
+                        buffer[ offset + received_bytes ] = b;
                         received_bytes++;
                     }
                     // Removes from the front exactly what was copied, so the queue keeps arrival
@@ -387,7 +390,8 @@ namespace DorsaBex.IMan.IO.Ports
             }
 
             Byte[ ] buffer = new byte[ 1 ];
-            StringBuilder str = new StringBuilder( 128 );
+            // Bytes of a line not yet complete are kept for the next call.
+            StringBuilder str = _line_buffer;
 
             try
             {
@@ -402,8 +406,8 @@ namespace DorsaBex.IMan.IO.Ports
                     }
                     else
                     {
-                        // A read that returns nothing ends the line early with an empty string,
-                        // and partial data is dropped.
+                        // A read that returns nothing gives an empty string; the partial line
+                        // stays in _line_buffer.
                         return "";
                     }
                 }
@@ -415,6 +419,7 @@ namespace DorsaBex.IMan.IO.Ports
                 return null;
             }
             // return the string.
+            _line_buffer = new StringBuilder( 128 );
             return str.ToString();
         }
 
@@ -452,7 +457,9 @@ namespace DorsaBex.IMan.IO.Ports
             int wrote_bytes = 0;
 
             // Write count bytes to the serial port (start at offset in the buffer array)
-            if( !CEAPI.WriteFile( _hPort, buffer, count, ref wrote_bytes, 0 ) )
+            var write_buffer = new Byte[ count ];
+            Array.Copy( buffer, offset, write_buffer, 0, count );
+            if( !CEAPI.WriteFile( _hPort, write_buffer, count, ref wrote_bytes, 0 ) )
             {
                 throw new SerialPortException( this, "Failed to write " + count + " bytes to port '" + PortName + "'" );
             }
@@ -466,24 +473,23 @@ namespace DorsaBex.IMan.IO.Ports
 
         public void Write( string text )
         {
-            // The count is the number of characters, which equals the byte count only for
-            // single-byte encodings.
-            Write( Encoding.GetBytes( text ), 0, text.Length );
+            var bytes = Encoding.GetBytes( text );
+            Write( bytes, 0, bytes.Length );
         }
 
         public void WriteLine( Byte[ ] buffer, Int32 offset, Int32 count )
         {
             // Adds CR LF after count bytes, so 4 data bytes become a 6-byte write.
             var newbuffer = new Byte[ count + 2 ];
-            Array.Copy( buffer, newbuffer, count );
+            Array.Copy( buffer, offset, newbuffer, 0, count );
             newbuffer[ count ] = 0x0D;
             newbuffer[ count + 1 ] = 0x0A;
-            Write( newbuffer, offset, newbuffer.Length );
+            Write( newbuffer, 0, newbuffer.Length );
         }
 
         public void WriteLine( String line )
         {
-            Write( Encoding.GetBytes( line + "\r\n" ), 0, line.Length + 2 );
+            Write( line + "\r\n" );
         }
 
         #endregion
@@ -756,8 +762,8 @@ namespace DorsaBex.IMan.IO.Ports
 
             dcb.BaudRate = ( uint )BaudRate;
 
-            dcb.Binary = false;
-            dcb.OutxCtsFlow = false;
+            dcb.Binary = true;
+            dcb.OutxCtsFlow = ( Handshake == Handshake.RequestToSend || Handshake == Handshake.RequestToSendXOnXOff );
             dcb.OutxDsrFlow = false;
 
             if( DtrEnable )
@@ -771,14 +777,18 @@ namespace DorsaBex.IMan.IO.Ports
 
             dcb.DsrSensitivity = false;
             dcb.TxContinueOnXoff = false;
-            dcb.OutX = false;
-            dcb.InX = false;
+            dcb.OutX = ( Handshake == Handshake.XOnXOff || Handshake == Handshake.RequestToSendXOnXOff );
+            dcb.InX = dcb.OutX;
             dcb.Null = DiscardNull;
             dcb.ReplaceErrorChar = false;
             dcb.ErrorChar = 0;
             dcb.AbortOnError = false;
 
-            if( RtsEnable )
+            if( dcb.OutxCtsFlow )
+            {
+                dcb.RtsControl = CEAPI.RtsControl.Handshake;
+            }
+            else if( RtsEnable )
             {
                 dcb.RtsControl = CEAPI.RtsControl.Enable;
             }
@@ -839,9 +849,10 @@ namespace DorsaBex.IMan.IO.Ports
                 // Read from the serial port
                 if( !CEAPI.ReadFile( _hPort, buffer, buffer.Length, ref bytes_read, 0 ) )
                 {
-                    // Throwing here closes the port and ends the thread through an unhandled
-                    // exception.
-                    throw new SerialPortException( this, "Failed to read " + buffer.Length + " bytes from port '" + PortName + "'" );
+                    // A failed read closes the port and ends the thread.
+                    CEAPI.CloseHandle( _hPort );
+                    _hPort = -1;
+                    return;
                 }
 
                 // If more bytes than the buffer holds were reported, discard the read...

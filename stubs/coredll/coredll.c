@@ -29,7 +29,10 @@ typedef struct {
     uint32_t WriteTotalTimeoutConstant;
 } COMMTIMEOUTS;
 
-/* CEAPI.DCB: the flags word is a BitVector32. */
+/* CEAPI.DCB: the flags word is a BitVector32, with these bits among others. */
+#define DCB_OUTX_CTS_FLOW (1u << 2)
+#define DCB_OUTX (1u << 8)
+#define DCB_INX (1u << 9)
 typedef struct {
     uint32_t DCBlength;
     uint32_t BaudRate;
@@ -58,6 +61,7 @@ typedef struct {
 } DEVMODE;
 
 #define CDS_TEST 0x00000002
+#define DISP_CHANGE_BADPARAM -5
 #define DM_DISPLAYORIENTATION 0x00800000
 #define DM_DISPLAYQUERYORIENTATION 0x01000000
 #define DMDO_90 1
@@ -259,7 +263,8 @@ int GetCommState(int h, DCB *dcb)
     return 1;
 }
 
-/* Baud rate, byte size, parity and stop bits go to the device's termios. */
+/* Baud rate, byte size, parity, stop bits and flow control (RTS/CTS, XON/XOFF) go to the
+ * device's termios. */
 int SetCommState(int h, const DCB *dcb)
 {
     struct termios t;
@@ -284,12 +289,20 @@ int SetCommState(int h, const DCB *dcb)
         t.c_cflag |= CMSPAR;
     if (dcb->StopBits)
         t.c_cflag |= CSTOPB;
+    t.c_cflag &= ~CRTSCTS;
+    t.c_iflag &= ~(IXON | IXOFF);
+    if (dcb->Flags & DCB_OUTX_CTS_FLOW)
+        t.c_cflag |= CRTSCTS;
+    if (dcb->Flags & DCB_OUTX)
+        t.c_iflag |= IXON;
+    if (dcb->Flags & DCB_INX)
+        t.c_iflag |= IXOFF;
     return tcsetattr(h, TCSANOW, &t) == 0 ? 1 : fail(errno);
 }
 
 /*
- * The query lists the rotations 90, 180 and 270 as a mask; with CDS_TEST the current
- * orientation is read, without it set.
+ * The query, which needs CDS_TEST, lists the rotations 90, 180 and 270 as a mask; with CDS_TEST
+ * the current orientation is read, without it set.
  */
 int ChangeDisplaySettingsEx(const char *device, DEVMODE *mode, void *hwnd, int flags, void *param)
 {
@@ -298,6 +311,8 @@ int ChangeDisplaySettingsEx(const char *device, DEVMODE *mode, void *hwnd, int f
         orientation = (start && atoi(start) == 1) ? DMDO_90 : 0;
     }
     if (mode->dmFields & DM_DISPLAYQUERYORIENTATION) {
+        if (!(flags & CDS_TEST))
+            return DISP_CHANGE_BADPARAM;
         mode->dmDisplayOrientation = DMDO_90 | DMDO_180 | DMDO_270;
         return 0;
     }

@@ -46,6 +46,44 @@ namespace DorsaBex.IMan.Tests
         }
 
         [Fact]
+        public void OffsetsMultiByteTextSplitLinesAndHandshakeAreKept()
+        {
+            using (Pty device = new Pty().As("COM5"))
+            {
+                SerialPort port = new SerialPort("COM5");
+                port.Handshake = Handshake.XOnXOff;
+                port.Open();
+                Assert.Equal(0x400u | 0x1000u, device.Flags()[0] & (0x400u | 0x1000u)); // IXON | IXOFF
+                byte[] data = Encoding.ASCII.GetBytes("xxAB");
+                port.Write(data, 2, 2);
+                port.WriteLine(data, 2, 2);
+                port.Encoding = Encoding.UTF8;
+                port.WriteLine("é");
+                Assert.Equal(Encoding.UTF8.GetBytes("ABAB\r\né\r\n"), device.Read());
+
+                byte[] buffer = new byte[6];
+                device.Write("xy");
+                Assert.Equal(2, port.Read(buffer, 2, 2));
+                device.Write("li");
+                Assert.Equal("", port.ReadLine());
+                device.Write("ne\n");
+                Assert.Equal("line", port.ReadLine());
+
+                port.DataReceived += (s, e) => { };
+                device.Write("zw");
+                Assert.True(Ui.Until(() => port.BytesToRead == 2));
+                Assert.Equal(2, port.Read(buffer, 4, 2));
+                Assert.Equal("\0\0xyzw", Encoding.ASCII.GetString(buffer));
+                port.Close();
+
+                port.Handshake = Handshake.RequestToSend;
+                port.Open();
+                Assert.Equal(0x80000000u, device.Flags()[2] & 0x80000000u); // CRTSCTS
+                port.Close();
+            }
+        }
+
+        [Fact]
         public void OpeningAPortWithNoDeviceThrows()
         {
             Environment.SetEnvironmentVariable("COM9", null);

@@ -30,6 +30,7 @@ namespace DorsaBex.IMan.Tests
         [DllImport("libc", SetLastError = true)] static extern IntPtr read(int fd, byte[] buffer, IntPtr count);
         [DllImport("libc", SetLastError = true)] static extern IntPtr write(int fd, byte[] buffer, IntPtr count);
         [DllImport("libc")] static extern int poll(ref PollFd fds, uint count, int timeout);
+        [DllImport("libc")] static extern int tcgetattr(int fd, uint[] termios);
 
         [StructLayout(LayoutKind.Sequential)]
         struct PollFd { public int fd; public short events; public short revents; }
@@ -76,6 +77,14 @@ namespace DorsaBex.IMan.Tests
         public string ReadText(int quietMs = 300)
         {
             return Encoding.ASCII.GetString(Read(quietMs));
+        }
+
+        /// <summary>The device's termios flags as the port set them: input, output, control.</summary>
+        public uint[] Flags()
+        {
+            uint[] termios = new uint[16];
+            tcgetattr(master, termios);
+            return termios;
         }
 
         public void Dispose()

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using DorsaBex.IMan.CSV;
@@ -67,6 +68,28 @@ namespace DorsaBex.IMan.Tests
 
                 Assert.Equal(content, File.ReadAllBytes(Path.Combine(server.Folder, "in", "up.bin")));
             }
+        }
+
+        [Fact]
+        public void AReplyThatComesInTwoPiecesIsReadWhole()
+        {
+            TcpListener server = new TcpListener(IPAddress.Loopback, Ui.FreePort());
+            server.Start();
+            Thread greeter = new Thread(() =>
+            {
+                using (TcpClient peer = server.AcceptTcpClient())
+                {
+                    peer.GetStream().Write(Encoding.ASCII.GetBytes("220-Welcome\r\n"), 0, 13);
+                    Thread.Sleep(500);
+                    peer.GetStream().Write(Encoding.ASCII.GetBytes("220 Ready\r\n"), 0, 11);
+                    Thread.Sleep(3000);
+                }
+            });
+            greeter.Start();
+            FtpConnection ftp = new FtpConnection();
+            Assert.True(ftp.Connect((IPEndPoint)server.LocalEndpoint));
+            greeter.Join();
+            server.Stop();
         }
 
         [Fact]
