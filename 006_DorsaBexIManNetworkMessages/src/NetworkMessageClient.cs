@@ -133,8 +133,11 @@ namespace DorsaBex.IMan.NetworkMessages
             if (IsConnected)
                 return true;
 
+            if (Connection != null)
+                Connection.Close();
             Connection = new Socket(AddressFamily.InterNetwork,
                                     SocketType.Stream, ProtocolType.Tcp);
+            receive_pending = false;
 
             if (Connection == null)
                 throw new ArgumentNullException("NetworkMessageClient.Connection socket cannot be null");
@@ -150,6 +153,7 @@ namespace DorsaBex.IMan.NetworkMessages
             }
             catch (SocketException e)
             {
+                Connection.Close();
                 if (ConnectionError != null)
                     ConnectionError(this, e);
                 return false;
@@ -171,6 +175,8 @@ namespace DorsaBex.IMan.NetworkMessages
             if (!IsConnected)
                 return;
 
+            // The receiving thread ends once its pending receive returns on the closed socket.
+            receiving_enabled = false;
             try
             {
                 Connection.Shutdown(SocketShutdown.Both);
@@ -179,6 +185,8 @@ namespace DorsaBex.IMan.NetworkMessages
             }
             catch (SocketException e)
             {
+                Connection.Close();
+                Connection = null;
                 if (ConnectionError == null)
                     throw e;
 
@@ -216,6 +224,10 @@ namespace DorsaBex.IMan.NetworkMessages
 
 
         private volatile int bytes_received = 0;
+        // A receive still pending after a timed out wait keeps this buffer, and the next call
+        // waits on it again.
+        private byte[] receive_buffer = new byte[2048];
+        private volatile bool receive_pending;
         private volatile ManualResetEvent wait_for_receive = new ManualResetEvent(false);
         // tu blok v lock chunke vstavljaj v ta array
         private List<byte> received_data = new List<byte>();
@@ -232,39 +244,49 @@ namespace DorsaBex.IMan.NetworkMessages
         /// <returns>Returns parsed message on success and null on error</returns>
         public Message ReceiveMessage(int timeout)
         {
-            byte[] receive_buffer = new byte[2048];
+            byte[] receive_buffer = this.receive_buffer;
             int message_header_size = -1;
+            Socket connection = Connection;
+            if (connection == null)
+                return null;
 
             // buffer all data received on this thread
             lock (received_data)
             {
                 try
                 {
-                    do
+                    while (received_data.Count < message_header_size || message_header_size == -1)
                     {
+                        // The size is read from the first four bytes held, which may have come
+                        // with an earlier receive.
+                        if (message_header_size == -1 && received_data.Count >= 4)
+                        {
+                            message_header_size = BitConverter.ToInt32(received_data.ToArray(), 0);
+                            if (message_header_size < 5)
+                                return null;
+                            continue;
+                        }
                         wait_for_receive.Reset();
-                        Connection.BeginReceive(receive_buffer, 0, receive_buffer.Length, SocketFlags.None,
-                            new AsyncCallback(receive_callback), Connection);
+                        if (!receive_pending)
+                        {
+                            receive_pending = true;
+                            connection.BeginReceive(receive_buffer, 0, receive_buffer.Length, SocketFlags.None,
+                                new AsyncCallback(receive_callback), connection);
+                        }
                         if (wait_for_receive.WaitOne(timeout, false))
                         {
-                            if (bytes_received >= 1)
-                            {
-                                if (message_header_size == -1 && bytes_received >= 4)
-                                {
-                                    message_header_size = BitConverter.ToInt32(receive_buffer, 0);
-                                    if (message_header_size < 5)
-                                        return null;
-                                }
-                                byte[] data_received = new byte[bytes_received];
-                                Array.Copy(receive_buffer, data_received, data_received.Length);
-                                received_data.AddRange(data_received);
-                            }
+                            // No bytes: the remote side has closed the connection.
+                            if (bytes_received < 1)
+                                return null;
+                            byte[] data_received = new byte[bytes_received];
+                            Array.Copy(receive_buffer, data_received, data_received.Length);
+                            received_data.AddRange(data_received);
                         }
                         else
                         {
                             return null;
                         }
-                    } while (received_data.Count < message_header_size || message_header_size == -1);
+                    }
 
                     // create receive buffer that contains full network envelope
                     receive_buffer = new byte[message_header_size];
@@ -276,6 +298,10 @@ namespace DorsaBex.IMan.NetworkMessages
                 {
                     if (ConnectionError != null)
                         ConnectionError(this, e);
+                    return null;
+                }
+                catch (ObjectDisposedException)
+                {
                     return null;
                 }
             }
@@ -340,6 +366,7 @@ namespace DorsaBex.IMan.NetworkMessages
             if (socket == null)
                 return;
 
+            bytes_received = 0;
             try
             {
                 bytes_received = socket.EndReceive(result);
@@ -354,6 +381,7 @@ namespace DorsaBex.IMan.NetworkMessages
                 // ignore obwerver disposed exceptions
             }
 
+            receive_pending = false;
             wait_for_receive.Set();
         }
 
@@ -410,6 +438,10 @@ namespace DorsaBex.IMan.NetworkMessages
                 }
 
                 message = ReceiveMessage(ReceiveTimeout);
+
+                // A wait that timed out leaves its receive pending; the connection is still there.
+                if (message == null && receive_pending)
+                    continue;
 
                 if (message == null)
                 {

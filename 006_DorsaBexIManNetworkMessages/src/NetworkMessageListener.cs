@@ -119,11 +119,11 @@ namespace DorsaBex.IMan.NetworkMessages
 
             Server = new Socket(AddressFamily.InterNetwork,
                                 SocketType.Stream, ProtocolType.Tcp);
-            Server.Bind(LocalEndPoint);
-            Server.Listen(10);
 
             try
             {
+                Server.Bind(LocalEndPoint);
+                Server.Listen(10);
                 do
                 {
                     // Manual reset event wait accept AsyncCallback completion -> disables event loopback
@@ -178,6 +178,8 @@ namespace DorsaBex.IMan.NetworkMessages
 
                 if (connection.Connected && ClientConnected != null)
                     ClientConnected(this, new NetworkMessageClient(connection));
+                else
+                    connection.Close();
             }
             catch (SocketException e)
             {
@@ -573,6 +575,9 @@ namespace DorsaBex.IMan.NetworkMessages
 
             if (TotalCount != other.TotalCount)
                 return false;
+
+            if (Data == null || other.Data == null)
+                return Data == other.Data;
 
             if (Data.Length != other.Data.Length)
                 return false;

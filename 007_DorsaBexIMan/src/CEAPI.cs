@@ -729,7 +729,7 @@ namespace DorsaBex.IMan
 
 			int i;
 			dm.dmFields = DM_DISPLAYQUERYORIENTATION;
-			i = ChangeDisplaySettingsEx(null, ref dm, (IntPtr)0, 0, (IntPtr)0);
+			i = ChangeDisplaySettingsEx(null, ref dm, (IntPtr)0, CDS_TEST, (IntPtr)0);
 			if (i != DISP_CHANGE_SUCCESSFUL)
 				return (orientation_modes);
 			// The query returns the supported rotations as a bit set in dmDisplayOrientation. Top

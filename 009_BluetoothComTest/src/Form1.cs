@@ -112,7 +112,9 @@ namespace BluetoothComTest
             // The cast applies to TotalSeconds before the multiply, so fractional seconds are
             // dropped: 10.24 s gives 10, times 10 gives a maximum of 100. The factor of 10 matches
             // the timer's default 100 ms interval, which gives ten ticks per second.
-            this.progressBar1.Maximum = (int)(new BluetoothClient().InquiryLength).TotalSeconds * 10;
+            BluetoothClient inquiry_client = new BluetoothClient();
+            this.progressBar1.Maximum = (int)(inquiry_client.InquiryLength).TotalSeconds * 10;
+            inquiry_client.Close();
             this.progressBar1.Value = 0;
             this.buttonPair.Visible = false;
             this.buttonSearchforDevices.Visible = false;
@@ -124,7 +126,16 @@ namespace BluetoothComTest
         {
             BluetoothClient client = new BluetoothClient();
 
-            BluetoothDeviceInfo[] result = client.DiscoverDevices();
+            // A failed search lists no devices, so the buttons come back.
+            BluetoothDeviceInfo[] result = new BluetoothDeviceInfo[0];
+            try
+            {
+                result = client.DiscoverDevices();
+            }
+            catch (Exception)
+            {
+            }
+            client.Close();
 
             // Controls may only be touched on the UI thread, so the results are marshalled back
             // with Invoke, which also blocks this worker until the list is filled.
@@ -135,6 +146,12 @@ namespace BluetoothComTest
 
             System.IO.Ports.SerialPort serialPort1 = null;
             BluetoothSerialPort bluetoothSerialPort1 = null;
+
+            // Nothing is sent until a device found by a search is selected.
+            if (this.devices == null || this.listBoxDevicesList.SelectedIndex < 0)
+            {
+                return;
+            }
 
             BluetoothClient client = new BluetoothClient();
 
@@ -163,10 +180,8 @@ namespace BluetoothComTest
 
                 if (checkBoxWithDate.Checked)
                 {
-                    // The tag is prepended to the custom format pattern, so any format letters it
-                    // contains are replaced by date parts. The tab separates the tag from the
-                    // date.
-                    serialPort1.Write(DateTime.Now.ToString(this.textBoxTag.Text + "\tdd.MM.yyyy HH:mm:ss\r\n"));
+                    // The tag is sent as typed; the tab separates it from the date.
+                    serialPort1.Write(this.textBoxTag.Text + DateTime.Now.ToString("\tdd.MM.yyyy HH:mm:ss\r\n"));
                 }
                 else
                 {
@@ -192,11 +207,18 @@ namespace BluetoothComTest
                 {
                     bluetoothSerialPort1.Close();
                 }
+                client.Close();
             }
         }
 
         private void buttonPair_Click(object sender, EventArgs e)
         {
+            // Nothing is paired until a device found by a search is selected.
+            if (this.devices == null || this.listBoxDevicesList.SelectedIndex < 0)
+            {
+                return;
+            }
+
             Cursor.Current = Cursors.WaitCursor;
             Cursor.Show();
 

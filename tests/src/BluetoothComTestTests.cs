@@ -58,6 +58,11 @@ namespace DorsaBex.IMan.Tests
             Search(form);
             Assert.Equal(new object[] { "Tag Reader", "Printer" }, Ui.Get<ListBox>(form, "listBoxDevicesList").Items.Cast<object>());
             Assert.False(Ui.Get<ProgressBar>(form, "progressBar1").Visible);
+
+            // The radio fails during the search: no devices, and the buttons come back.
+            File.AppendAllText(Environment.GetEnvironmentVariable("BLUETOOTH_DEVICES"), "device 00:11:22 0000 /dev/null Gone\n");
+            Search(form);
+            Assert.Empty(Ui.Get<ListBox>(form, "listBoxDevicesList").Items);
             form.Close();
         }
 
@@ -68,6 +73,8 @@ namespace DorsaBex.IMan.Tests
             using (Modal modal = new Modal())
             {
                 Form1 form = Start();
+                Ui.Click(Ui.Get<Button>(form, "buttonPair"));
+                Ui.Click(Ui.Get<Button>(form, "buttonSendViaCOM"));
                 Search(form);
                 Ui.Get<ListBox>(form, "listBoxDevicesList").SelectedIndex = 0;
                 Ui.Get<TextBox>(form, "textBoxPin").Text = "1234";
@@ -98,11 +105,11 @@ namespace DorsaBex.IMan.Tests
                 Assert.Equal("TAG1\r\n", reader.ReadText());
                 Assert.Equal("", tag.Text);
 
-                tag.Text = "TAG2";
+                tag.Text = "TAG2dms";
                 Ui.Click(Ui.Get<CheckBox>(form, "checkBoxWithDate"));
                 string before = DateTime.Now.ToString("dd.MM.yyyy HH:mm");
                 Ui.Click(Ui.Get<Button>(form, "buttonSendViaCOM"));
-                Assert.StartsWith("TAG2\t" + before, reader.ReadText());
+                Assert.StartsWith("TAG2dms\t" + before, reader.ReadText());
 
                 devices.SelectedIndex = 1;
                 tag.Text = "TAG3";

@@ -152,6 +152,63 @@ namespace DorsaBex.IMan.Tests
         }
 
         [Fact]
+        public void MessagesAreFramedAcrossReceivesAndAClosedPeerEndsTheWait()
+        {
+            int port = Ui.FreePort();
+            TcpListener raw = new TcpListener(IPAddress.Loopback, port);
+            raw.Start();
+            NetworkMessageClient client = new NetworkMessageClient();
+            Assert.True(client.Connect(new IPEndPoint(IPAddress.Loopback, port)));
+            using (TcpClient peer = raw.AcceptTcpClient())
+            {
+                byte[] first = new CallMessage("first").ToByteList().ToArray();
+                byte[] second = new CallMessage("second").ToByteList().ToArray();
+                peer.GetStream().Write(first.Concat(second.Take(2)).ToArray(), 0, first.Length + 2);
+                Assert.Equal("first", ((CallMessage)client.ReceiveMessage(2000)).ProcedureName);
+                Thread.Sleep(300);
+                peer.GetStream().Write(second, 2, second.Length - 2);
+                Assert.Equal("second", ((CallMessage)client.ReceiveMessage(2000)).ProcedureName);
+            }
+            Ui.Bounded(() => Assert.Null(client.ReceiveMessage(5000)), 3000);
+            raw.Stop();
+        }
+
+        [Fact]
+        public void AnIdleConnectionStillTakesMessagesAndDisconnectEndsItsThread()
+        {
+            int port = Ui.FreePort();
+            NetworkMessageListener listener = new NetworkMessageListener();
+            List<string> at_server = new List<string>();
+            listener.ClientConnected += (s, client) =>
+            {
+                client.ReceiveTimeout = 300;
+                client.MessageReceived += (c, m) => { lock (at_server) at_server.Add(((CallMessage)m).ProcedureName); };
+            };
+            listener.StartListening(new IPEndPoint(IPAddress.Loopback, port));
+            Thread.Sleep(300);
+
+            NetworkMessageClient client_side = new NetworkMessageClient();
+            client_side.MessageReceived += (c, m) => { };
+            Assert.True(client_side.Connect(new IPEndPoint(IPAddress.Loopback, port)));
+            Thread.Sleep(1000);
+            Assert.True(client_side.SendMessage(new CallMessage("late")));
+            Assert.True(Ui.Until(() => { lock (at_server) return at_server.Count == 1; }));
+            client_side.Disconnect();
+            Thread.Sleep(1000);
+            listener.StopListening();
+
+            Exception error = null;
+            NetworkMessageListener taken = new NetworkMessageListener();
+            taken.ConnectionError += (s, e) => error = e;
+            TcpListener holder = new TcpListener(IPAddress.Loopback, port);
+            holder.Start();
+            taken.StartListening(new IPEndPoint(IPAddress.Loopback, port));
+            Assert.True(Ui.Until(() => error != null));
+            taken.StopListening();
+            holder.Stop();
+        }
+
+        [Fact]
         public void TooShortMessageGivesNull()
         {
             int port = Ui.FreePort();
