@@ -81,6 +81,7 @@ namespace DorsaBex.IMan
                 bcd.CommandTextBox.Text = shown.ToString();
             }
             bcd.ShowDialog();
+            bcd.Dispose();
             return bcd.Command;
         }
 

@@ -303,7 +303,7 @@ namespace DorsaBex.IMan
 						// Only text up to the first '\r' forms a line; the rest stays buffered.
 						// For example, the buffer "OK\rER" gives the line "OK" and leaves "ER".
 						new_line_index = DorsaBex.IMan.COM_Messenger._line_buffer_builder.ToString().IndexOf( '\r' );
-						if ( new_line_index > 0 )
+						if ( new_line_index >= 0 )
 						{
 							// Trim removes the '\r' and also a leading '\n' left over from a
 							// "\r\n" ending. For example, "\nER\r" becomes "ER".
@@ -351,7 +351,7 @@ namespace DorsaBex.IMan
 						}
 
 						new_line_index = DorsaBex.IMan.COM_Messenger._line_buffer_builder.ToString().IndexOf( '\r' );
-						if ( new_line_index > 0 )
+						if ( new_line_index >= 0 )
 						{
 							string line = DorsaBex.IMan.COM_Messenger._line_buffer_builder.ToString().Substring( 0, new_line_index + 1 ).Trim();
 							DorsaBex.IMan.COM_Messenger._line_buffer_builder.Remove( 0, new_line_index + 1 );

@@ -123,6 +123,7 @@ namespace DorsaBex.IMan
             ccd.ShowDialog();
             // Dropped so the closed form holds no reference to the caller's command.
             ccd.Command = null;
+            ccd.Dispose();
             return ccd.Category;
         }
 
@@ -171,7 +172,7 @@ namespace DorsaBex.IMan
             if ((e.KeyChar == 13) || (e.KeyChar == 10))
             {
                 InputPanel.Enabled = false;
-                ((Control)sender).SelectNextControl((Control)sender, true, true, false, true);
+                this.SelectNextControl((Control)sender, true, true, false, true);
             }
         }
 

@@ -150,7 +150,9 @@ namespace DorsaBex.IMan
             CommandSelectionDialog csd = new CommandSelectionDialog();
             csd.ShowDialog();
 
-            return csd.Command;
+            SerialCommand command = csd.Command;
+            csd.Dispose();
+            return command;
         }
 
         /// <summary>

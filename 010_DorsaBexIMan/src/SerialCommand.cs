@@ -428,11 +428,20 @@ namespace DorsaBex.IMan
                         continue;
                     if (parts[0].Length < 1 || parts[3].Length < 1)
                         continue;
+                    // Field order is category, name, type, data. Any type other than "hex" (in any
+                    // letter case) is read as ASCII. Data that does not parse skips the line.
+                    SerialCommand command;
+                    try
+                    {
+                        command = new SerialCommand(parts[3], parts[2].ToLower() == "hex" ? SerialCommandType.HEX : SerialCommandType.ASCII, parts[1]);
+                    }
+                    catch (FormatException)
+                    {
+                        continue;
+                    }
                     if (!result.ContainsKey(parts[0]))
                         result[parts[0]] = new List<SerialCommand>();
-                    // Field order is category, name, type, data. Any type other than "hex" (in any
-                    // letter case) is read as ASCII.
-                    result[parts[0]].Add(new SerialCommand(parts[3], parts[2].ToLower() == "hex" ? SerialCommandType.HEX : SerialCommandType.ASCII, parts[1]));
+                    result[parts[0]].Add(command);
                 }
             }
             catch (IOException e)
@@ -464,7 +473,7 @@ namespace DorsaBex.IMan
                 foreach (KeyValuePair<string, List<SerialCommand>> entry in commands)
                     foreach (SerialCommand command in entry.Value)
                         s.AppendFormat("{0}, {1}, {2}, {3},\n",
-                            entry.Key, command.Name,
+                            entry.Key, command.Name.Replace(",", "$2c"),
                             command.Type == SerialCommandType.ASCII ? "ASCII" : "HEX",
                             command.ToString().Replace(",", "$2c"));
                 // All text is formatted before the file is opened, and the file is overwritten,
@@ -498,12 +507,11 @@ namespace DorsaBex.IMan
                 case SerialCommandType.ASCII:
                     return true;
                 case SerialCommandType.HEX:
-                    // Digits, the letters a-f in either case and '$' are accepted. ASCII text is
+                    // Digits and the letters a-f in either case are accepted. ASCII text is
                     // never rejected here.
                     command = command.ToLower();
                     foreach (char ch in command)
-                        if (ch != '$' &&
-                            (ch < '0' || ch > '9') &&
+                        if ((ch < '0' || ch > '9') &&
                             (ch < 'a' || ch > 'f'))
                             return false;
                     return true;

@@ -243,6 +243,10 @@ namespace DorsaBex.IMan
                     // sequence and triggers the first response.
                     nm_client_TestMessageReceived(nm_client, response_message);
                 }
+                else
+                {
+                    EndTest("Bad server response", "Test error", MessageBoxIcon.Warning, -1, -1);
+                }
             }
             else
             {

@@ -542,6 +542,10 @@ namespace DorsaBex.IMan
 					{
 						// invalid file format
 					}
+					catch (OverflowException)
+					{
+						// a number out of range
+					}
 				}
 				reader.Close();
 				UpdateDataListBox();
@@ -766,7 +770,11 @@ namespace DorsaBex.IMan
 			if (EnableGPSCheckBox.Checked)
 			{
 				StopListening();
-				StartListening();
+				// A port that does not open clears Enable GPS, as the check box itself does.
+				if (!StartListening())
+				{
+					EnableGPSCheckBox.Checked = false;
+				}
 			}
 			else
 			{

@@ -44,6 +44,8 @@ namespace DorsaBex.IMan.Tests
                 Assert.Equal("AT\r\n", peer.ReadText());
                 Assert.Equal("", box.Text);
 
+                peer.Write("\r\n");
+                Ui.Pump(300);
                 peer.Write("OK\r\n");
                 Assert.True(Ui.Until(() => Console(form).EndsWith("OK")), Console(form));
                 Assert.Equal("<< Transmission start >>\r\n>AT\r\nOK", Console(form));
@@ -299,15 +301,16 @@ namespace DorsaBex.IMan.Tests
         public void CsvFileRoundTripSkipsCommentsAndBadLines()
         {
             string path = Path.GetTempFileName();
-            File.WriteAllText(path, "# comment\n\nc1, only two\nc1, , ASCII, ,\nc1, a, ascii, X$2cY$$,\nc2, b, hex, 00ff,\n");
+            File.WriteAllText(path, "# comment\n\nc1, only two\nc1, , ASCII, ,\nc1, a, ascii, X$2cY$$,\nc2, b, hex, 00ff,\nc2, odd, hex, 0d0,\nc3, , ascii, p$2cq,\n");
             Dictionary<string, List<SerialCommand>> commands = SerialCommand.ReadFromCSVFile(path);
-            Assert.Equal(new[] { "c1", "c2" }, commands.Keys);
+            Assert.Equal(new[] { "c1", "c2", "c3" }, commands.Keys);
             Assert.Equal(new byte[] { (byte)'X', (byte)',', (byte)'Y', (byte)'$' }, commands["c1"].Single().Data);
             Assert.Equal(SerialCommand.SerialCommandType.HEX, commands["c2"][0].Type);
 
             Assert.True(SerialCommand.WriteToCSVFile(path, commands));
-            Assert.Equal("c1, a, ASCII, X$2cY$$,\nc2, b, HEX, 00ff,\n", File.ReadAllText(path));
+            Assert.Equal("c1, a, ASCII, X$2cY$$,\nc2, b, HEX, 00ff,\nc3, p$2cq, ASCII, p$2cq,\n", File.ReadAllText(path));
             Assert.Equal(commands["c1"][0].Data, SerialCommand.ReadFromCSVFile(path)["c1"][0].Data);
+            Assert.Equal(new byte[] { (byte)'p', (byte)',', (byte)'q' }, SerialCommand.ReadFromCSVFile(path)["c3"][0].Data);
         }
     }
 }

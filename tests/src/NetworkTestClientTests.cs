@@ -90,6 +90,7 @@ namespace DorsaBex.IMan.Tests
         [Fact]
         public void AWrongAnswerEndsTheTestAsBadServerResponse()
         {
+            bool version_only = false;
             NetworkMessageListener bad_server = new NetworkMessageListener();
             bad_server.ClientConnected += (listener, client) => client.MessageReceived += (c, message) =>
             {
@@ -97,7 +98,9 @@ namespace DorsaBex.IMan.Tests
                 answer.GenerateData(16);
                 if (message is TestMessage)
                     answer = new TestMessage("test_master", ((TestMessage)message).Id, 10) { Data = new byte[16] };
-                if (((CallMessage)message).ProcedureName != "disconnect")
+                if (version_only)
+                    c.SendMessage(new VersionMessage("server_version", 1, 0));
+                else if (((CallMessage)message).ProcedureName != "disconnect")
                     c.SendMessage(answer);
             };
             bad_server.StartListening(Server);
@@ -109,6 +112,14 @@ namespace DorsaBex.IMan.Tests
                 Ui.Click(Ui.Get<Button>(form, "StartTestButton"));
                 Assert.True(Ui.Until(() => modal.Messages.Count == 1, 30000));
                 Assert.Equal("Bad server response. 2 of 10 total messages transfered.", modal.Messages[0]);
+
+                // An answer that is no test message ends the test too, and the view comes back.
+                version_only = true;
+                Assert.True(Ui.Until(() => Ui.Get<Button>(form, "StartTestButton").Enabled));
+                Ui.Click(Ui.Get<Button>(form, "StartTestButton"));
+                Assert.True(Ui.Until(() => modal.Messages.Count == 2, 10000));
+                Assert.Equal("Bad server response", modal.Messages[1]);
+                Assert.True(Ui.Until(() => Ui.Get<Button>(form, "StartTestButton").Enabled));
                 form.Close();
             }
             bad_server.StopListening();
