@@ -38,13 +38,14 @@ namespace DorsaBex.IMan.CSV
 				value = stream.ReadByte();
 				// Each byte is taken as one char, so a character stored in more than one byte
 				// comes back as several chars.
-				if (((char) value) == '\n') {
+				if (value == -1 || ((char) value) == '\n') {
 					break;
 				}
 				result.Append((char) value);
 			} while (value != -1);
 
-			if (value == -1) {
+			// A last line without a newline is still a line.
+			if (value == -1 && result.Length == 0) {
 				return null;
 			}
 

@@ -79,14 +79,14 @@ namespace DorsaBex.IMan.CSV
 
 		/// <summary>
 		/// For example, the fields a"b and 5 become "a\"b",5, and a null field becomes an empty
-		/// field between commas.
+		/// field between commas. A backslash is doubled, so a\ becomes "a\\".
 		/// </summary>
 		public override string ToString() {
 			StringBuilder result = new StringBuilder(Count);
 			foreach (object o in this) {
 				if (o != null) {
 					if (o is String) {
-						string[] es = o.ToString().Split('"');
+						string[] es = o.ToString().Replace("\\", "\\\\").Split('"');
 						result.Append("\"");
 						result.Append(es[0]);
 						for (int ei = 1; ei < es.Length; ++ei) {

@@ -239,11 +239,12 @@ namespace DorsaBex.IMan.IO
             return "This type of barcode uses only numeric data";
           break;
 
-        // Only the length is checked here; non-digit characters pass.
         case  BarcodeType.EAN_13:
           // dlouhá, jen číslice
           if (check_length &&((data.Length != 12)))
             return "Data length must be 12 for this type of barcode";
+          if (!IsNumeric(data))
+            return "This type of barcode uses only numeric data";
           break;
 
         case BarcodeType.EAN_8 :

@@ -177,6 +177,9 @@ namespace DorsaBex.Windows.Forms
 			set {
 				// Color.Transparent is replaced with white, so the highlight fill always paints
 				// something visible.
+				if (m_background_brush != null) {
+					m_background_brush.Dispose();
+				}
 				if (value == Color.Transparent) {
 					m_background_brush_color = Color.White;
 					m_background_brush = new SolidBrush(Color.White);
@@ -343,6 +346,9 @@ namespace DorsaBex.Windows.Forms
             g.Clear(BackColor);
             
             // Highlight background
+            if (m_background_brush != null) {
+                m_background_brush.Dispose();
+            }
             if (m_is_pushed && m_foreground_image == null) {
                 m_background_brush = new SolidBrush(m_background_brush_color);
                 g.FillRectangle(m_background_brush, m_highlight_rect);
@@ -382,24 +388,28 @@ namespace DorsaBex.Windows.Forms
             if (m_caption_text.Count > 0) {
         		// Each line is drawn clipped to its own precomputed rectangle, so text changes
         		// need CalculateTextRectangle to run first.
+        		Brush text_brush = new SolidBrush(ForeColor);
         		foreach (Pair<String, Rectangle> text in m_caption_text) {
-        			g.DrawString(text.First, Font, new SolidBrush(ForeColor), text.Second);
+        			g.DrawString(text.First, Font, text_brush, text.Second);
         		}
+        		text_brush.Dispose();
         	}
             
             // Draw a border around the highlight area
             if (m_border_color != Color.Transparent) {
         		
+	            Pen border_pen = new Pen(m_border_color);
 	            if (m_is_pushed) {
-	            	g.DrawRectangle(new Pen(m_border_color), m_highlight_rect);
+	            	g.DrawRectangle(border_pen, m_highlight_rect);
 	            }
 	            
 	            else {
 	            	// Same one-pixel inset as the highlight rectangle, so the unpushed border
 	            	// stays inside the client area.
 	            	Rectangle border_rect = new Rectangle(0, 0, ClientRectangle.Width - 1, ClientRectangle.Height - 1);
-	            	g.DrawRectangle(new Pen(m_border_color), border_rect);
+	            	g.DrawRectangle(border_pen, border_rect);
 	            }
+	            border_pen.Dispose();
             }
             
             
@@ -443,6 +453,7 @@ namespace DorsaBex.Windows.Forms
 	        	m_caption_rect.Height = Math.Max(caption.Second.Y + caption.Second.Height, m_caption_rect.Height);
 	        	m_caption_rect.Width = Math.Max(caption.Second.Width, m_caption_rect.Width);
         	}
+        	g.Dispose();
         	
         	
         	// Determine vertical alignment
@@ -653,6 +664,9 @@ namespace DorsaBex.Windows.Forms
 			// A zero-width or zero-height Bitmap cannot be created, so a minimized or collapsed
 			// control keeps its previous buffer.
 			if (ClientSize.Width > 0 && ClientSize.Height > 0) {
+				if (m_buff_bitmap != null) {
+					m_buff_bitmap.Dispose();
+				}
 				m_buff_bitmap = new Bitmap(ClientSize.Width, ClientSize.Height);
 			}
 			

@@ -240,15 +240,15 @@ namespace DorsaBex.IMan
                 return default_value;
             }
         }
-        /* REMOVE a key in HKLM under DorsaBex/app to delete dead configuration */
+        /* REMOVE a value in HKLM under DorsaBex/app to delete dead configuration */
         public bool Remove(string path)
         {
             OpenConfigRoot();
             try
             {
-                // This deletes a subkey named by path, not a value written by Set; with false, a
-                // missing subkey is not an error, so true is also returned when nothing was there.
-                config_root.DeleteSubKey(path,false);
+                // This deletes the value written by Set; with false, a missing value is not an
+                // error, so true is also returned when nothing was there.
+                config_root.DeleteValue(path,false);
             }
             catch
             {

@@ -452,6 +452,8 @@ namespace GPSListener
                     this.SpeedLabel.Text = "0 km/h";
                     this.AltitudeLabel.Text = "0 m";
                     this._commands_list.Clear();
+                    this.ReceivedCommandsListBox.DataSource = null;
+                    this.ReceivedCommandsListBox.DataSource = this._commands_list;
                     // Clears the highlighted in-use satellites; the bar data itself stays until
                     // the next complete GPGSV cycle.
                     this.SatelliteSignalStrengthChart.Selected = null;

@@ -221,12 +221,13 @@ namespace IMan_MainMenu
             application_process.EnableRaisingEvents = true;
             // Exited is raised on another thread; Invoke shows the menu on the UI thread, whether
             // the child ended normally or not.
-            application_process.Exited += new EventHandler((s, ea) => { this.Invoke(new MethodInvoker(this.Show)); });
+            application_process.Exited += new EventHandler((s, ea) => { this.Invoke(new MethodInvoker(this.Show)); application_process.Dispose(); });
             application_process.StartInfo = new ProcessStartInfo(file_path, args);
             try
             {
                 if (!application_process.Start())
                 {
+                    application_process.Dispose();
                     MessageBox.Show("Couldn't start executable: " + file_path, "Process error",
                                     MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
                     return;
@@ -234,6 +235,7 @@ namespace IMan_MainMenu
             }
             catch (Exception)
             {
+                application_process.Dispose();
                 // Any exception from Start gets the "File not found" title, whatever its real
                 // cause.
                 MessageBox.Show("Couldn't start executable: " + file_path, "File not found",

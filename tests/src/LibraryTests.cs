@@ -27,9 +27,11 @@ namespace DorsaBex.IMan.Tests
             writer.WriteComment("header");
             writer.Write(new CsvRecord("say \"hi\", now", 42, null));
             writer.Write(new CsvRecord("second", 2.5));
+            writer.Write(new CsvRecord(@"C:\dir\", @"a\\b"));
             writer.Close();
             File.AppendAllText(path, "\n");
             File.AppendAllText(path, new CsvRecord("third", "").ToString() + "\n");
+            File.AppendAllText(path, "last,");
 
             CsvReader reader = new CsvReader(new FileStream(path, FileMode.Open));
             List<CsvRecord> records = new List<CsvRecord>();
@@ -38,10 +40,12 @@ namespace DorsaBex.IMan.Tests
                 records.Add(record);
             reader.Close();
 
-            Assert.Equal(3, records.Count);
+            Assert.Equal(5, records.Count);
             Assert.Equal(new object[] { "say \"hi\", now", "42", "" }, records[0].ToArray());
             Assert.Equal(new object[] { "second", 2.5.ToString() }, records[1].ToArray());
-            Assert.Equal(new object[] { "third", "" }, records[2].ToArray());
+            Assert.Equal(new object[] { @"C:\dir\", @"a\\b" }, records[2].ToArray());
+            Assert.Equal(new object[] { "third", "" }, records[3].ToArray());
+            Assert.Equal(new object[] { "last" }, records[4].ToArray());
         }
     }
 
@@ -247,6 +251,8 @@ namespace DorsaBex.IMan.Tests
             Assert.Equal(new byte[] { 1, 2, 3 }, again.Get("bytes", new byte[0]));
             Assert.Equal("none", again.Get("int", "none"));
             Assert.Equal(9, again.Get("string", 9));
+            Assert.True(again.Remove("int"));
+            Assert.Equal(0, new ConfigurationManager("Tests").Get("int", 0));
         }
     }
 
