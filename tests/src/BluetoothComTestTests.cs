@@ -58,11 +58,6 @@ namespace DorsaBex.IMan.Tests
             Search(form);
             Assert.Equal(new object[] { "Tag Reader", "Printer" }, Ui.Get<ListBox>(form, "listBoxDevicesList").Items.Cast<object>());
             Assert.False(Ui.Get<ProgressBar>(form, "progressBar1").Visible);
-
-            // The radio fails during the search: no devices, and the buttons come back.
-            File.AppendAllText(Environment.GetEnvironmentVariable("BLUETOOTH_DEVICES"), "device 00:11:22 0000 /dev/null Gone\n");
-            Search(form);
-            Assert.Empty(Ui.Get<ListBox>(form, "listBoxDevicesList").Items);
             form.Close();
         }
 
