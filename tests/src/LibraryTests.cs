@@ -155,14 +155,21 @@ namespace DorsaBex.IMan.Tests
             listener.StopListening();
         }
 
+        /// <summary>A client connected to a bare TCP listener on 127.0.0.1 that the test plays.</summary>
+        static NetworkMessageClient ConnectedToRawPeer(out TcpListener raw)
+        {
+            raw = new TcpListener(IPAddress.Loopback, Ui.FreePort());
+            raw.Start();
+            NetworkMessageClient client = new NetworkMessageClient();
+            Assert.True(client.Connect((IPEndPoint)raw.LocalEndpoint));
+            return client;
+        }
+
         [Fact]
         public void MessagesAreFramedAcrossReceivesAndAClosedPeerEndsTheWait()
         {
-            int port = Ui.FreePort();
-            TcpListener raw = new TcpListener(IPAddress.Loopback, port);
-            raw.Start();
-            NetworkMessageClient client = new NetworkMessageClient();
-            Assert.True(client.Connect(new IPEndPoint(IPAddress.Loopback, port)));
+            TcpListener raw;
+            NetworkMessageClient client = ConnectedToRawPeer(out raw);
             using (TcpClient peer = raw.AcceptTcpClient())
             {
                 byte[] first = new CallMessage("first").ToByteList().ToArray();
@@ -215,11 +222,8 @@ namespace DorsaBex.IMan.Tests
         [Fact]
         public void TooShortMessageGivesNull()
         {
-            int port = Ui.FreePort();
-            TcpListener raw = new TcpListener(IPAddress.Loopback, port);
-            raw.Start();
-            NetworkMessageClient client = new NetworkMessageClient();
-            Assert.True(client.Connect(new IPEndPoint(IPAddress.Loopback, port)));
+            TcpListener raw;
+            NetworkMessageClient client = ConnectedToRawPeer(out raw);
             using (TcpClient peer = raw.AcceptTcpClient())
             {
                 peer.GetStream().Write(new byte[] { 3, 0, 0, 0, 1 }, 0, 5);
