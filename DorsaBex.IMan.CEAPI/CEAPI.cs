@@ -465,7 +465,7 @@ namespace DorsaBex.IMan
 				IntPtr ptr = Marshal.AllocHGlobal(size);
 				Marshal.StructureToPtr(query_oid, ptr, true);
 
-				int rc = CEAPI.DeviceIoControlCE(dev_handle, IOCTL_NDISUIO_QUERY_OID_VALUE, ptr, size, ptr, size, ref bytes_returned, (IntPtr)0);
+				int rc = CEAPI.DeviceIoControlCE(dev_handle, IOCTL_NDISUIO_QUERY_OID_VALUE, ptr, size, ptr, size, ref bytes_returned, IntPtr.Zero);
 
 				Marshal.FreeHGlobal(device_name_ptr);
 				Marshal.FreeHGlobal(ptr);
@@ -729,7 +729,7 @@ namespace DorsaBex.IMan
 
 			int i;
 			dm.dmFields = DM_DISPLAYQUERYORIENTATION;
-			i = ChangeDisplaySettingsEx(null, ref dm, (IntPtr)0, CDS_TEST, (IntPtr)0);
+			i = ChangeDisplaySettingsEx(null, ref dm, IntPtr.Zero, CDS_TEST, IntPtr.Zero);
 			if (i != DISP_CHANGE_SUCCESSFUL)
 				return (orientation_modes);
 			// The query returns the supported rotations as a bit set in dmDisplayOrientation. Top
@@ -753,7 +753,7 @@ namespace DorsaBex.IMan
 			dm.dmFields = DM_DISPLAYORIENTATION;
 			// With CDS_TEST and DM_DISPLAYORIENTATION, the call fills dmDisplayOrientation with
 			// the current value rather than changing it.
-			int i = CEAPI.ChangeDisplaySettingsEx(null, ref dm, (IntPtr)0, CDS_TEST, (IntPtr)0);
+			int i = CEAPI.ChangeDisplaySettingsEx(null, ref dm, IntPtr.Zero, CDS_TEST, IntPtr.Zero);
 			// A failure and any value outside the four known ones both fall back to Top, so this
 			// method never returns Unknown.
 			if (i != DISP_CHANGE_SUCCESSFUL)
@@ -775,7 +775,7 @@ namespace DorsaBex.IMan
 			dm.dmDisplayOrientation = (int)orientation;
 			// CDS_SET is 0, so CDS_UPDATEREGISTRY is not passed. Any result other than
 			// DISP_CHANGE_SUCCESSFUL, including DISP_CHANGE_RESTART, is reported as false.
-			int i = ChangeDisplaySettingsEx(null, ref dm, (IntPtr)0, CDS_SET, (IntPtr)0);
+			int i = ChangeDisplaySettingsEx(null, ref dm, IntPtr.Zero, CDS_SET, IntPtr.Zero);
 			if (i != DISP_CHANGE_SUCCESSFUL)
 				return (false);
 			return (true);
@@ -876,7 +876,7 @@ namespace DorsaBex.IMan
 			if (CEAPI.GetAdaptersInfo(IntPtr.Zero, ref l) == CEAPI.ERROR_BUFFER_OVERFLOW)
 			{
 				IntPtr ptrInfo = Marshal.AllocHGlobal((int)l);
-				if (CEAPI.GetAdaptersInfo(ptrInfo, ref l) == 0)
+				if (CEAPI.GetAdaptersInfo(ptrInfo, ref l) == CEAPI.ERROR_SUCCESS)
 				{
 					IP_ADAPTER_INFO info;
 					IntPtr current = ptrInfo;

@@ -584,10 +584,10 @@ namespace DorsaBex.IMan
 		{
 			Button button = ( Button )sender;
 
-			// If the 0x8000 bit of the key state is clear and the button has a stored command, the
+			// If the SHORT_MSB bit of Ctrl's key state is clear and the button has a stored command, the
 			// command is sent. Otherwise the picker opens, and a non-null pick replaces the
 			// button's command.
-			if ( ( IN.GetKeyState( 0x11 ) & 0x8000 ) == 0 && this._custom_command_map.ContainsKey( button ) )
+			if ( ( IN.GetKeyState( IN.VK_CONTROL ) & IN.SHORT_MSB ) == 0 && this._custom_command_map.ContainsKey( button ) )
 			{
 				this.SendCommand( this._custom_command_map[ button ] );
 			}

@@ -48,7 +48,7 @@ namespace DorsaBex.IMan.IO.Ports
         /// Gets the handle for the serial port.
         /// </summary>
         /// <value>The internal handle for the serial port.</value>
-        internal int _hPort = -1;
+        internal int _hPort = CEAPI.INVALID_HANDLE_VALUE;
 
         #endregion
 
@@ -175,7 +175,7 @@ namespace DorsaBex.IMan.IO.Ports
         {
             get
             {
-                if( _hPort == -1 )
+                if( _hPort == CEAPI.INVALID_HANDLE_VALUE )
                 {
                     return false;
                 }
@@ -262,10 +262,10 @@ namespace DorsaBex.IMan.IO.Ports
             // buffers.
             Close(); //Close the serial port if it is open.
 
-            //The "0xC0000000" in the CreateFile parameters indicate R/W acces.  See http://msdn.microsoft.com/en-us/library/aa363874.aspx for a list of access code options.
-            _hPort = CEAPI.CreateFile( PortName, 0xC0000000, 0x00000003, 0, 3, 0, 0 );
+            //GENERIC_READ | GENERIC_WRITE in the CreateFile parameters indicate R/W acces.  See http://msdn.microsoft.com/en-us/library/aa363874.aspx for a list of access code options.
+            _hPort = CEAPI.CreateFile( PortName, CEAPI.GENERIC_READ | CEAPI.GENERIC_WRITE, CEAPI.FILE_SHARE_READ | CEAPI.FILE_SHARE_WRITE, 0, CEAPI.OPEN_EXISTING, 0, 0 );
 
-            if( _hPort == -1 )
+            if( _hPort == CEAPI.INVALID_HANDLE_VALUE )
             {
                 throw new SerialPortException( this, "Failed to open port '" + PortName + "': " + Convert.ToString( CEAPI.GetLastError() ) );
             }
@@ -309,7 +309,7 @@ namespace DorsaBex.IMan.IO.Ports
                     throw new SerialPortException( null, "Failed to close port '" + PortName + "'" );
                 }
 
-                _hPort = -1;
+                _hPort = CEAPI.INVALID_HANDLE_VALUE;
             }
         }
 
@@ -498,7 +498,7 @@ namespace DorsaBex.IMan.IO.Ports
 
         public void DiscardInBuffer()
         {
-            if( IsOpen && !CEAPI.PurgeComm( _hPort, 0x0008 ) )
+            if( IsOpen && !CEAPI.PurgeComm( _hPort, CEAPI.PURGE_RXCLEAR ) )
             {
                 throw new SerialPortException( this, "Failed to clear input buffer of port '" + PortName + "'" );
             }
@@ -506,7 +506,7 @@ namespace DorsaBex.IMan.IO.Ports
 
         public void DiscardOutBuffer()
         {
-            if( IsOpen && !CEAPI.PurgeComm( _hPort, 0x0004 ) )
+            if( IsOpen && !CEAPI.PurgeComm( _hPort, CEAPI.PURGE_TXCLEAR ) )
             {
                 throw new SerialPortException( this, "Failed to clear output buffer of port '" + PortName + "'" );
             }
@@ -685,7 +685,7 @@ namespace DorsaBex.IMan.IO.Ports
             }
 
             // check to see which read timeout we want to implement.
-            if( ReadTimeout == 0 )
+            if( ReadTimeout == InfiniteTimeout )
             {
                 comm_timeouts.ReadIntervalTimeout = 0;
                 comm_timeouts.ReadTotalTimeoutMultiplier = 0;
@@ -708,7 +708,7 @@ namespace DorsaBex.IMan.IO.Ports
                 comm_timeouts.ReadTotalTimeoutConstant = ReadTimeout;
             }
             //Check to see which write timeout we want to implement
-            if( WriteTimeout == 0 || WriteTimeout == NoTimeout )
+            if( WriteTimeout == InfiniteTimeout || WriteTimeout == NoTimeout )
             {
                 comm_timeouts.WriteTotalTimeoutMultiplier = 0;
                 comm_timeouts.WriteTotalTimeoutConstant = 0;
@@ -851,7 +851,7 @@ namespace DorsaBex.IMan.IO.Ports
                 {
                     // A failed read closes the port and ends the thread.
                     CEAPI.CloseHandle( _hPort );
-                    _hPort = -1;
+                    _hPort = CEAPI.INVALID_HANDLE_VALUE;
                     return;
                 }
 
