@@ -184,9 +184,9 @@ namespace DorsaBex.IMan
 					SerialPrinter.StopCancelingThread();
 					dialogResult = DialogResult.OK;
 				}
-				catch (SerialPortException processChoice)
+				catch (SerialPortException exception)
 				{
-					dialogResult = MessageBox.Show("Could not connect to printer port " + printer.Port.PortName + " " + processChoice.Message, "Connection Error",
+					dialogResult = MessageBox.Show("Could not connect to printer port " + printer.Port.PortName + " " + exception.Message, "Connection Error",
 						MessageBoxButtons.RetryCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2);
 				}
 			}

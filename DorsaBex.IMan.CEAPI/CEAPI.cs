@@ -727,10 +727,10 @@ namespace DorsaBex.IMan
 			dm.dmSize = (short)Marshal.SizeOf(typeof(DEVMODE));
 			List<ScreenOrientation> orientation_modes = new List<ScreenOrientation>();
 
-			int i;
+			int result;
 			dm.dmFields = DM_DISPLAYQUERYORIENTATION;
-			i = ChangeDisplaySettingsEx(null, ref dm, IntPtr.Zero, CDS_TEST, IntPtr.Zero);
-			if (i != DISP_CHANGE_SUCCESSFUL)
+			result = ChangeDisplaySettingsEx(null, ref dm, IntPtr.Zero, CDS_TEST, IntPtr.Zero);
+			if (result != DISP_CHANGE_SUCCESSFUL)
 				return (orientation_modes);
 			// The query returns the supported rotations as a bit set in dmDisplayOrientation. Top
 			// is 0 and has no bit, so the list holds only the rotated modes. Any failure gives an
@@ -753,10 +753,10 @@ namespace DorsaBex.IMan
 			dm.dmFields = DM_DISPLAYORIENTATION;
 			// With CDS_TEST and DM_DISPLAYORIENTATION, the call fills dmDisplayOrientation with
 			// the current value rather than changing it.
-			int i = CEAPI.ChangeDisplaySettingsEx(null, ref dm, IntPtr.Zero, CDS_TEST, IntPtr.Zero);
+			int result = CEAPI.ChangeDisplaySettingsEx(null, ref dm, IntPtr.Zero, CDS_TEST, IntPtr.Zero);
 			// A failure and any value outside the four known ones both fall back to Top, so this
 			// method never returns Unknown.
-			if (i != DISP_CHANGE_SUCCESSFUL)
+			if (result != DISP_CHANGE_SUCCESSFUL)
 				return (ScreenOrientation.Top);
 			if (dm.dmDisplayOrientation == (int)ScreenOrientation.Top ||
 					dm.dmDisplayOrientation == (int)ScreenOrientation.Right ||
@@ -775,8 +775,8 @@ namespace DorsaBex.IMan
 			dm.dmDisplayOrientation = (int)orientation;
 			// CDS_SET is 0, so CDS_UPDATEREGISTRY is not passed. Any result other than
 			// DISP_CHANGE_SUCCESSFUL, including DISP_CHANGE_RESTART, is reported as false.
-			int i = ChangeDisplaySettingsEx(null, ref dm, IntPtr.Zero, CDS_SET, IntPtr.Zero);
-			if (i != DISP_CHANGE_SUCCESSFUL)
+			int result = ChangeDisplaySettingsEx(null, ref dm, IntPtr.Zero, CDS_SET, IntPtr.Zero);
+			if (result != DISP_CHANGE_SUCCESSFUL)
 				return (false);
 			return (true);
 		}
@@ -869,14 +869,14 @@ namespace DorsaBex.IMan
 
 		public static List<AdapterInfo> GetAdapters()
 		{
-			Int64 l = 0;
+			Int64 buffer_length = 0;
 			List<AdapterInfo> list = new List<AdapterInfo>();
 			// The first call, with no buffer and a size of 0, only asks for the required size. Any
 			// result other than ERROR_BUFFER_OVERFLOW returns an empty list.
-			if (CEAPI.GetAdaptersInfo(IntPtr.Zero, ref l) == CEAPI.ERROR_BUFFER_OVERFLOW)
+			if (CEAPI.GetAdaptersInfo(IntPtr.Zero, ref buffer_length) == CEAPI.ERROR_BUFFER_OVERFLOW)
 			{
-				IntPtr ptrInfo = Marshal.AllocHGlobal((int)l);
-				if (CEAPI.GetAdaptersInfo(ptrInfo, ref l) == CEAPI.ERROR_SUCCESS)
+				IntPtr ptrInfo = Marshal.AllocHGlobal((int)buffer_length);
+				if (CEAPI.GetAdaptersInfo(ptrInfo, ref buffer_length) == CEAPI.ERROR_SUCCESS)
 				{
 					IP_ADAPTER_INFO info;
 					IntPtr current = ptrInfo;

@@ -373,9 +373,9 @@ namespace DorsaBex.IMan.FTP
             if (er < br)
                 return false;
 
-            Regex ec = new Regex("(\\d+),(\\d+),(\\d+),(\\d+),(\\d+),(\\d+)");
+            Regex address_and_port = new Regex("(\\d+),(\\d+),(\\d+),(\\d+),(\\d+),(\\d+)");
             // Six decimal numbers: four address bytes, then port high and low bytes.
-            Match m = ec.Match(response.Text.Substring(br, er - br));
+            Match m = address_and_port.Match(response.Text.Substring(br, er - br));
 
             if (!m.Success)
                 return false;

@@ -111,11 +111,11 @@ namespace DorsaBex.IMan
         private void FillAdaptersList()
         {
             AdaptersListView.Items.Clear();
-            foreach (CEAPI.AdapterInfo i in adapters)
+            foreach (CEAPI.AdapterInfo adapter in adapters)
             {
                 // The cell order must match the Name, Type, IP and MAC columns. Row index i
                 // corresponds to adapters[i], and GetSelectedAdapter relies on that.
-                AdaptersListView.Items.Add(new ListViewItem(new string[] { i.Name, i.IsWireless ? "WLAN" : "LAN", i.IpAddress.ToString(), MacToString(i.Address) }));
+                AdaptersListView.Items.Add(new ListViewItem(new string[] { adapter.Name, adapter.IsWireless ? "WLAN" : "LAN", adapter.IpAddress.ToString(), MacToString(adapter.Address) }));
             }
         }
 
