@@ -189,7 +189,7 @@ namespace DorsaBex.IMan
 				}
 			}
 
-			public OrientationDetector() : this((Form)null)
+			public OrientationDetector() : this(null)
 			{
 			}
 

@@ -302,13 +302,13 @@ namespace DorsaBex.IMan
 
 						// Only text up to the first '\r' forms a line; the rest stays buffered.
 						// For example, the buffer "OK\rER" gives the line "OK" and leaves "ER".
-						new_line_index = DorsaBex.IMan.COM_Messenger._line_buffer_builder.ToString().IndexOf( '\r' );
+						new_line_index = _line_buffer_builder.ToString().IndexOf( '\r' );
 						if ( new_line_index >= 0 )
 						{
 							// Trim removes the '\r' and also a leading '\n' left over from a
 							// "\r\n" ending. For example, "\nER\r" becomes "ER".
-							string line = DorsaBex.IMan.COM_Messenger._line_buffer_builder.ToString().Substring( 0, new_line_index + 1 ).Trim();
-							DorsaBex.IMan.COM_Messenger._line_buffer_builder.Remove( 0, new_line_index + 1 );
+							string line = _line_buffer_builder.ToString().Substring( 0, new_line_index + 1 ).Trim();
+							_line_buffer_builder.Remove( 0, new_line_index + 1 );
 							command = new SerialCommand( this.Encoding.GetBytes( line ) );
 							command.Type = SerialCommand.SerialCommandType.ASCII;
 						}
@@ -350,11 +350,11 @@ namespace DorsaBex.IMan
 							_line_buffer_builder.Append( this.Encoding.GetString( data, 0, data.Length ) );
 						}
 
-						new_line_index = DorsaBex.IMan.COM_Messenger._line_buffer_builder.ToString().IndexOf( '\r' );
+						new_line_index = _line_buffer_builder.ToString().IndexOf( '\r' );
 						if ( new_line_index >= 0 )
 						{
-							string line = DorsaBex.IMan.COM_Messenger._line_buffer_builder.ToString().Substring( 0, new_line_index + 1 ).Trim();
-							DorsaBex.IMan.COM_Messenger._line_buffer_builder.Remove( 0, new_line_index + 1 );
+							string line = _line_buffer_builder.ToString().Substring( 0, new_line_index + 1 ).Trim();
+							_line_buffer_builder.Remove( 0, new_line_index + 1 );
 							command = new SerialCommand( this.Encoding.GetBytes( line ) );
 							command.Type = SerialCommand.SerialCommandType.ASCII;
 						}

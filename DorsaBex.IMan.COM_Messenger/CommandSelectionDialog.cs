@@ -298,8 +298,7 @@ namespace DorsaBex.IMan
         {
             // CommandListBox has no ValueMember, so SelectedValue is the SerialCommand itself, or
             // null. Null clears the preview through the setter.
-            SerialCommand c = (SerialCommand)CommandListBox.SelectedValue;
-            this.Command = c;
+            this.Command = (SerialCommand)CommandListBox.SelectedValue;
         }
 
         public void SetCommandText(String text)

@@ -282,13 +282,13 @@ namespace DorsaBex.IMan
             TestMessage request_message = (TestMessage)message;
             // The received message is renamed in place so that Equals compares it against the
             // slave-named expectation.
-            if ((request_message).ProcedureName == "test_master")
+            if (request_message.ProcedureName == "test_master")
             {
-                (request_message).ProcedureName = "test_slave";
+                request_message.ProcedureName = "test_slave";
             }
             else
             {
-                EndTest("Unknown server response: " + (request_message).ProcedureName, "Test error", MessageBoxIcon.Warning, request_message.Id, request_message.TotalCount);
+                EndTest("Unknown server response: " + request_message.ProcedureName, "Test error", MessageBoxIcon.Warning, request_message.Id, request_message.TotalCount);
                 return;
             }
             

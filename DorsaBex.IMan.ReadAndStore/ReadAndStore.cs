@@ -834,10 +834,7 @@ namespace DorsaBex.IMan
 			// changed there.
 			if (this.InvokeRequired)
 			{
-				EnableButtonsDelegate d = new EnableButtonsDelegate(EnableButtons);
-				object[] args = new object[1];
-				args[0] = enable;
-				this.Invoke(d, args);
+				this.Invoke(new EnableButtonsDelegate(EnableButtons), new object[] { enable });
 				return;
 			}
 			this.SaveButton.Enabled = enable;
