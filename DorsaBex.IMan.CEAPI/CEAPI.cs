@@ -96,7 +96,7 @@ namespace DorsaBex.IMan
 		/// in the top word, function 0x201 shifted left by 2, and method and access both 0. That
 		/// gives 0x00120000 + 0x804 = 0x00120804.
 		/// </summary>
-		public const Int32 IOCTL_NDISUIO_QUERY_OID_VALUE	= ((0x00000012 << 16) + (0x0201 << 2) + 0);
+		public const Int32 IOCTL_NDISUIO_QUERY_OID_VALUE	= ((FSCTL_NDISUIO_BASE << 16) + (0x0201 << 2) + 0);
 		public const Int32 WH_KEYBOARD_LL			= 20;
 
 		public enum DtrControl
